@@ -35,7 +35,7 @@ namespace Obdanix.FEA
         #region build entity
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool ManageVisitor()
+        private bool IsLine()
         {
             // True only for a two-node element: nodes 1 and 2 set, nodes 3 and 4 null.
             if (node1 == null || node2 == null || node3 != null)
@@ -45,7 +45,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool PublishVisitor(List<Point3D> aPoint3DList, Point3D aPoint3D, double aFactor)
+        private bool IsNewPoint(List<Point3D> aPoint3DList, Point3D aPoint3D, double aFactor)
         {
             // Returns false when a point lies within aFactor of one already in the list.
             foreach (Point3D p in aPoint3DList)
@@ -56,7 +56,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool RunVisitor(List<Point3D> aPoint3DList, double aFactor)
+        private bool ArePointsDistinct(List<Point3D> aPoint3DList, double aFactor)
         {
             if (StrategyVisitorWrapper.CreateModel(28))
                 return false;
@@ -78,7 +78,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool MoveVisitor(Region aRegion)
+        private bool IsValidContour(Region aRegion)
         {
             GCompositeCurve composite = null;
 
@@ -103,7 +103,7 @@ namespace Obdanix.FEA
                     if (linearPath.Vertices.Length <= 2)
                         continue;
 
-                    return RunVisitor(linearPath.Vertices.ToList(), 0.00001);
+                    return ArePointsDistinct(linearPath.Vertices.ToList(), 0.00001);
                 }
 
                 return true;
@@ -124,7 +124,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Region DeleteVisitor(Region aSource, double aThreshold, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor, out bool aMoveOnly)
+        private Region CutAtThreshold(Region aSource, double aThreshold, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor, out bool aMoveOnly)
         {
             // default
             aMoveOnly = true;
@@ -179,7 +179,7 @@ namespace Obdanix.FEA
 
                     // Crossings within 0.000001 of one already found are skipped, so a threshold
                     // passing exactly through a vertex is not counted twice.
-                    if (PublishVisitor(vertexList, center, 0.000001))
+                    if (IsNewPoint(vertexList, center, 0.000001))
                     {
                         vertexList.Add(center);
 
@@ -204,7 +204,7 @@ namespace Obdanix.FEA
                                          three.Y + (one.Y - three.Y) * factor,
                                          three.Z + (one.Z - three.Z) * factor);
 
-                    if (PublishVisitor(vertexList, center, 0.000001))
+                    if (IsNewPoint(vertexList, center, 0.000001))
                         vertexList.Add(center);
                 }
 
@@ -236,10 +236,10 @@ namespace Obdanix.FEA
                 double sourcePerimeter = aSource.GetPerimeter();
                 double resultPerimeter = result.GetPerimeter();
 
-                bool moveResult = MoveVisitor(result);
+                bool moveResult = IsValidContour(result);
 
                 // The piece is kept only if its perimeter differs from the source by more than
-                // 0.0001, is positive and passes MoveVisitor, so a trim that left the region
+                // 0.0001, is positive and passes IsValidContour, so a trim that left the region
                 // unchanged does not loop forever.
                 if (!(Math.Abs(sourcePerimeter - resultPerimeter) > 0.0001 && resultPerimeter > 0.0 && moveResult))
                     return null;
@@ -250,7 +250,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PrepareVisitor(Region aRegion)
+        private void RemoveOpenCurves(Region aRegion)
         {
             if (!StrategyVisitorWrapper.CreateModel(32))
                 return;
@@ -310,7 +310,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DefineVisitor(List<Region> aRegionList, double aThreshold, Color aColor1, Color aColor2, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
+        private void SplitAtThreshold(List<Region> aRegionList, double aThreshold, Color aColor1, Color aColor2, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
         {
             if (StrategyVisitorWrapper.CreateModel(36)) { return; }
 
@@ -325,11 +325,11 @@ namespace Obdanix.FEA
                 foreach (Region region in aRegionList)
                 {
                     bool moveOnly;
-                    Region hole = DeleteVisitor(region, aThreshold, aNode1, aNode2, aNode3, aPlotMode, aFactor, out moveOnly);
+                    Region hole = CutAtThreshold(region, aThreshold, aNode1, aNode2, aNode3, aPlotMode, aFactor, out moveOnly);
 
                     if (hole != null)
                     {
-                        PrepareVisitor(hole);
+                        RemoveOpenCurves(hole);
 
                         Region[] multi = Region.Difference(region, hole);
 
@@ -346,14 +346,14 @@ namespace Obdanix.FEA
                                 double holePerimeter = hole.GetPerimeter();
                                 double multiPerimeter = tiple.GetPerimeter();
 
-                                bool moveMulti = MoveVisitor(tiple);
+                                bool moveMulti = IsValidContour(tiple);
 
                                 // The break ends only this pass and leaves stay false, so no
                                 // further region is tried for this threshold.
                                 if (!(Math.Abs(holePerimeter - multiPerimeter) > 0.0001 && multiPerimeter > 0.0 && moveMulti))
                                     break;
 
-                                PrepareVisitor(tiple);
+                                RemoveOpenCurves(tiple);
                                 tiple.Plane = region.Plane;
                                 tiple.ColorMethod = colorMethodType.byEntity;
                                 tiple.Color = moveOnly ? aColor2 : aColor1;
@@ -373,7 +373,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private List<Region> AddVisitor(double aMin, double aMax, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
+        private List<Region> BuildIsoRegions(double aMin, double aMax, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
         {
             // operate the main visual mesh
             List<Region> regionList = new List<Region>();
@@ -435,7 +435,7 @@ namespace Obdanix.FEA
                     // Each threshold is applied in turn to every piece produced by the earlier
                     // ones.
                     for (int i = 0; i < thresholdList.Count; i++)
-                        DefineVisitor(tomo, thresholdList[i], aColorList1[i], aColorList2[i], aNode1, aNode2, aNode3, aPlotMode, aFactor);
+                        SplitAtThreshold(tomo, thresholdList[i], aColorList1[i], aColorList2[i], aNode1, aNode2, aNode3, aPlotMode, aFactor);
 
                     foreach (Region region in tomo)
                         regionList.Add(region);
@@ -461,7 +461,7 @@ namespace Obdanix.FEA
                 return;
 
             // define line
-            if (ManageVisitor())
+            if (IsLine())
             {
                 visualLine = new Line(node1.GetPosition(aPlotMode, aFactor), node2.GetPosition(aPlotMode, aFactor));
 
@@ -517,10 +517,10 @@ namespace Obdanix.FEA
             }
 
             // initialize
-            List<Region> regionList = AddVisitor(aMin, aMax, node1, node2, node3, aPlotMode, aFactor);
+            List<Region> regionList = BuildIsoRegions(aMin, aMax, node1, node2, node3, aPlotMode, aFactor);
 
             if (node4 != null)
-                foreach (Region region in AddVisitor(aMin, aMax, node1, node3, node4, aPlotMode, aFactor))
+                foreach (Region region in BuildIsoRegions(aMin, aMax, node1, node3, node4, aPlotMode, aFactor))
                     regionList.Add(region);
 
             // one visual mesh for each color
