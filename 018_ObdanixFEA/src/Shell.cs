@@ -45,18 +45,18 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsNewPoint(List<Point3D> aPoint3DList, Point3D aPoint3D, double aFactor)
+        private bool IsNewPoint(List<Point3D> aPoint3DList, Point3D aPoint3D, double aTolerance)
         {
-            // Returns false when a point lies within aFactor of one already in the list.
+            // Returns false when a point lies within aTolerance of one already in the list.
             foreach (Point3D p in aPoint3DList)
-                if (Geometry.Equal(p.X, p.Y, p.Z, aPoint3D.X, aPoint3D.Y, aPoint3D.Z, aFactor))
+                if (Geometry.Equal(p.X, p.Y, p.Z, aPoint3D.X, aPoint3D.Y, aPoint3D.Z, aTolerance))
                     return false;
 
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool ArePointsDistinct(List<Point3D> aPoint3DList, double aFactor)
+        private bool ArePointsDistinct(List<Point3D> aPoint3DList, double aTolerance)
         {
             if (StrategyVisitorWrapper.CreateModel(28))
                 return false;
@@ -67,10 +67,10 @@ namespace Obdanix.FEA
                 for (int i = 0; i < aPoint3DList.Count - 1; i++)
                     for (int j = i + 1; j < aPoint3DList.Count; j++)
                     {
-                        Point3D k = aPoint3DList[i];
-                        Point3D l = aPoint3DList[j];
+                        Point3D first = aPoint3DList[i];
+                        Point3D second = aPoint3DList[j];
 
-                        if (Geometry.Equal(k.X, k.Y, k.Z, l.X, l.Y, l.Z, aFactor))
+                        if (Geometry.Equal(first.X, first.Y, first.Z, second.X, second.Y, second.Z, aTolerance))
                             return false;
                     }
 
@@ -124,10 +124,10 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Region CutAtThreshold(Region aSource, double aThreshold, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor, out bool aMoveOnly)
+        private Region CutAtThreshold(Region aSource, double aThreshold, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor, out bool aRising)
         {
             // default
-            aMoveOnly = true;
+            aRising = true;
 
             try
             {
@@ -136,7 +136,7 @@ namespace Obdanix.FEA
                 Point3D one = aNode1.GetPosition(aPlotMode, aFactor);
                 Point3D two = aNode2.GetPosition(aPlotMode, aFactor);
                 Point3D three = aNode3.GetPosition(aPlotMode, aFactor);
-                Point3D center;
+                Point3D crossing;
 
                 double factor = 0.0;
 
@@ -153,15 +153,15 @@ namespace Obdanix.FEA
                     if (factor < 0.0)
                         factor = 1.0 + factor;
 
-                    center = new Point3D(one.X + (two.X - one.X) * factor,
+                    crossing = new Point3D(one.X + (two.X - one.X) * factor,
                                          one.Y + (two.Y - one.Y) * factor,
                                          one.Z + (two.Z - one.Z) * factor);
 
-                    vertexList.Add(center);
+                    vertexList.Add(crossing);
 
                     // The first edge crossed sets which side of the cut takes the lower colour:
                     // true when the result rises from node 1 to node 2.
-                    aMoveOnly = aNode1.currentResult < aNode2.currentResult;
+                    aRising = aNode1.currentResult < aNode2.currentResult;
                 }
 
                 // edge between node 2 and node 3
@@ -173,19 +173,19 @@ namespace Obdanix.FEA
                     if (factor < 0.0)
                         factor = 1.0 + factor;
 
-                    center = new Point3D(two.X + (three.X - two.X) * factor,
+                    crossing = new Point3D(two.X + (three.X - two.X) * factor,
                                          two.Y + (three.Y - two.Y) * factor,
                                          two.Z + (three.Z - two.Z) * factor);
 
                     // Crossings within 0.000001 of one already found are skipped, so a threshold
                     // passing exactly through a vertex is not counted twice.
-                    if (IsNewPoint(vertexList, center, 0.000001))
+                    if (IsNewPoint(vertexList, crossing, 0.000001))
                     {
-                        vertexList.Add(center);
+                        vertexList.Add(crossing);
 
                         // The direction comes from this edge only when edge 1-2 gave no crossing.
                         if (vertexList.Count == 1)
-                            aMoveOnly = aNode2.currentResult < aNode3.currentResult;
+                            aRising = aNode2.currentResult < aNode3.currentResult;
                     }
                 }
 
@@ -200,12 +200,12 @@ namespace Obdanix.FEA
                     if (factor < 0.0)
                         factor = 1.0 + factor;
 
-                    center = new Point3D(three.X + (one.X - three.X) * factor,
+                    crossing = new Point3D(three.X + (one.X - three.X) * factor,
                                          three.Y + (one.Y - three.Y) * factor,
                                          three.Z + (one.Z - three.Z) * factor);
 
-                    if (IsNewPoint(vertexList, center, 0.000001))
-                        vertexList.Add(center);
+                    if (IsNewPoint(vertexList, crossing, 0.000001))
+                        vertexList.Add(crossing);
                 }
 
                 // intersect with the limit line
@@ -218,17 +218,17 @@ namespace Obdanix.FEA
                 if (!(limit.Length() > 0.0001))
                     return null;
 
-                Region[] hole = null;
+                Region[] pieces = null;
 
                 // Trim must succeed and return exactly one piece, otherwise nothing is cut.
-                if (!Region.Trim(aSource, new List<ICurve> { limit }, ref hole) || hole == null)
+                if (!Region.Trim(aSource, new List<ICurve> { limit }, ref pieces) || pieces == null)
                     return null;
 
-                if (hole.Length != 1)
+                if (pieces.Length != 1)
                     return null;
 
                 // valid
-                Region result = hole[0];
+                Region result = pieces[0];
                 result.Plane = aSource.Plane;
                 result.ColorMethod = colorMethodType.byEntity;
                 result.Color = aSource.Color;
@@ -236,12 +236,12 @@ namespace Obdanix.FEA
                 double sourcePerimeter = aSource.GetPerimeter();
                 double resultPerimeter = result.GetPerimeter();
 
-                bool moveResult = IsValidContour(result);
+                bool isValidResult = IsValidContour(result);
 
                 // The piece is kept only if its perimeter differs from the source by more than
                 // 0.0001, is positive and passes IsValidContour, so a trim that left the region
                 // unchanged does not loop forever.
-                if (!(Math.Abs(sourcePerimeter - resultPerimeter) > 0.0001 && resultPerimeter > 0.0 && moveResult))
+                if (!(Math.Abs(sourcePerimeter - resultPerimeter) > 0.0001 && resultPerimeter > 0.0 && isValidResult))
                     return null;
 
                 return result;
@@ -310,7 +310,7 @@ namespace Obdanix.FEA
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SplitAtThreshold(List<Region> aRegionList, double aThreshold, Color aColor1, Color aColor2, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
+        private void SplitAtThreshold(List<Region> aRegionList, double aThreshold, Color aLowerColor, Color aUpperColor, ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, PlotMode aPlotMode, double aFactor)
         {
             if (StrategyVisitorWrapper.CreateModel(36)) { return; }
 
@@ -324,43 +324,43 @@ namespace Obdanix.FEA
 
                 foreach (Region region in aRegionList)
                 {
-                    bool moveOnly;
-                    Region hole = CutAtThreshold(region, aThreshold, aNode1, aNode2, aNode3, aPlotMode, aFactor, out moveOnly);
+                    bool rising;
+                    Region cut = CutAtThreshold(region, aThreshold, aNode1, aNode2, aNode3, aPlotMode, aFactor, out rising);
 
-                    if (hole != null)
+                    if (cut != null)
                     {
-                        RemoveOpenCurves(hole);
+                        RemoveOpenCurves(cut);
 
-                        Region[] multi = Region.Difference(region, hole);
+                        Region[] difference = Region.Difference(region, cut);
 
-                        if (multi != null)
+                        if (difference != null)
                         {
-                            if (multi.Length > 0)
+                            if (difference.Length > 0)
                             {
                                 // The cut piece gets the lower colour when the result rises along
                                 // the first crossed edge, and the remainder gets the other colour.
-                                hole.Color = moveOnly ? aColor1 : aColor2;
+                                cut.Color = rising ? aLowerColor : aUpperColor;
                                 // The last piece of the difference is taken as the remainder.
-                                Region tiple = multi[multi.Length - 1];
+                                Region remainder = difference[difference.Length - 1];
 
-                                double holePerimeter = hole.GetPerimeter();
-                                double multiPerimeter = tiple.GetPerimeter();
+                                double cutPerimeter = cut.GetPerimeter();
+                                double remainderPerimeter = remainder.GetPerimeter();
 
-                                bool moveMulti = IsValidContour(tiple);
+                                bool isValidRemainder = IsValidContour(remainder);
 
                                 // The break ends only this pass and leaves stay false, so no
                                 // further region is tried for this threshold.
-                                if (!(Math.Abs(holePerimeter - multiPerimeter) > 0.0001 && multiPerimeter > 0.0 && moveMulti))
+                                if (!(Math.Abs(cutPerimeter - remainderPerimeter) > 0.0001 && remainderPerimeter > 0.0 && isValidRemainder))
                                     break;
 
-                                RemoveOpenCurves(tiple);
-                                tiple.Plane = region.Plane;
-                                tiple.ColorMethod = colorMethodType.byEntity;
-                                tiple.Color = moveOnly ? aColor2 : aColor1;
+                                RemoveOpenCurves(remainder);
+                                remainder.Plane = region.Plane;
+                                remainder.ColorMethod = colorMethodType.byEntity;
+                                remainder.Color = rising ? aUpperColor : aLowerColor;
 
                                 aRegionList.Remove(region);
-                                aRegionList.Add(hole);
-                                aRegionList.Add(tiple);
+                                aRegionList.Add(cut);
+                                aRegionList.Add(remainder);
 
                                 stay = true;
 
@@ -382,21 +382,21 @@ namespace Obdanix.FEA
             Point3D three = aNode3.GetPosition(aPlotMode, aFactor);
 
             // fill the visual mesh
-            Region multi = Region.CreatePolygon(new Point3D[] { one, two, three });
-            multi.ColorMethod = colorMethodType.byEntity;
+            Region triangle = Region.CreatePolygon(new Point3D[] { one, two, three });
+            triangle.ColorMethod = colorMethodType.byEntity;
 
             // The mean nodal result picks the flat colour of a triangle that no threshold crosses.
-            double center = (aNode1.currentResult + aNode2.currentResult + aNode3.currentResult) / 3d;
+            double meanResult = (aNode1.currentResult + aNode2.currentResult + aNode3.currentResult) / 3d;
 
             // When min and max are both zero the triangle is returned whole. When max is not above
             // min, the list comes back empty.
             if (aMin == 0.0 && aMax == 0.0)
-                regionList.Add(multi);
+                regionList.Add(triangle);
             else if (aMax > aMin)
             {
                 List<double> thresholdList = new List<double>();
-                List<Color> aColorList1 = new List<Color>();
-                List<Color> aColorList2 = new List<Color>();
+                List<Color> lowerColorList = new List<Color>();
+                List<Color> upperColorList = new List<Color>();
 
                 // Seven inner levels split the range into eight bands, e.g. min 0 and max 8 give
                 // thresholds 1 through 7, and the band below level i uses map colour i-1.
@@ -413,35 +413,35 @@ namespace Obdanix.FEA
                         if (aNode1.currentResult > currentThreshold || aNode2.currentResult > currentThreshold || aNode3.currentResult > currentThreshold)
                         {
                             thresholdList.Add(currentThreshold);
-                            aColorList1.Add(WPFUtils.GetMapColor(i - 1));
-                            aColorList2.Add(WPFUtils.GetMapColor(i));
+                            lowerColorList.Add(WPFUtils.GetMapColor(i - 1));
+                            upperColorList.Add(WPFUtils.GetMapColor(i));
 
                             continue;
                         }
 
                     // A later level overrides an earlier one, so the last level below the mean
                     // sets the colour.
-                    if (center > currentThreshold)
-                        multi.Color = WPFUtils.GetMapColor(i);
-                    else if (center < currentThreshold && center >= oldThreshold)
-                        multi.Color = WPFUtils.GetMapColor(i - 1);
+                    if (meanResult > currentThreshold)
+                        triangle.Color = WPFUtils.GetMapColor(i);
+                    else if (meanResult < currentThreshold && meanResult >= oldThreshold)
+                        triangle.Color = WPFUtils.GetMapColor(i - 1);
                 }
 
-                List<Region> tomo = new List<Region>();
-                tomo.Add(multi);
+                List<Region> pieceList = new List<Region>();
+                pieceList.Add(triangle);
 
                 if (thresholdList.Count > 0)
                 {
                     // Each threshold is applied in turn to every piece produced by the earlier
                     // ones.
                     for (int i = 0; i < thresholdList.Count; i++)
-                        SplitAtThreshold(tomo, thresholdList[i], aColorList1[i], aColorList2[i], aNode1, aNode2, aNode3, aPlotMode, aFactor);
+                        SplitAtThreshold(pieceList, thresholdList[i], lowerColorList[i], upperColorList[i], aNode1, aNode2, aNode3, aPlotMode, aFactor);
 
-                    foreach (Region region in tomo)
+                    foreach (Region region in pieceList)
                         regionList.Add(region);
                 }
                 else
-                    regionList.Add(multi);
+                    regionList.Add(triangle);
             }
 
             // valid
