@@ -53,7 +53,7 @@ namespace Obdanix.FEA
             {
                 string pLine = pLines[i]; 
 
-                SortVisitor(pLine);
+                ParseFileLine(pLine);
                 i ++;
             } 
         }
@@ -167,42 +167,42 @@ namespace Obdanix.FEA
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void SortVisitor(String aLine)
+        private void ParseFileLine(String aLine)
         {
             // The branches are tried in order and only the first marker found is handled, so a
             // line containing several markers goes to the earliest branch. Reordering these tests
             // changes how such lines are classified.
             if (aLine.Contains(StrategyVisitorWrapper.HiddenString(60)))
             {
-                FindVisitor(aLine);
+                ReadPoint(aLine);
             }
             else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(64)))
             { 
-                CalcVisitor(aLine);
+                ReadLine(aLine);
             }
             else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(68)))
             {
-                ComputeVisitor(aLine);
+                ReadArc(aLine);
             }
             else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(72)))
             { 
-                PopVisitor(aLine);
+                ReadSpline(aLine);
             }
             else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(76)))
             {
-                InterruptVisitor(aLine);
+                ReadSurface(aLine);
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void FindVisitor(String aLine)
+        private void ReadPoint(String aLine)
         {
             int pId;
-            pId = InsertVisitor(aLine);
+            pId = ParseId(aLine);
             if (pId == -1){
                 return;
             }
-            var pCoords = InitVisitor(aLine);
+            var pCoords = ParseValues(aLine);
             if (pCoords.Count != 3)
             {
                 return;
@@ -213,15 +213,15 @@ namespace Obdanix.FEA
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CalcVisitor(String aLine)
+        private void ReadLine(String aLine)
         {
             int pId;
 
-            pId = InsertVisitor(aLine);
+            pId = ParseId(aLine);
             if (pId == -1) {
                 return;
             }
-            var pCoords = InitVisitor(aLine);
+            var pCoords = ParseValues(aLine);
             if (pCoords.Count != 2) { return; }
             // The parsed values are doubles, and the cast truncates them to point ids, so 3.9
             // becomes point 3.
@@ -229,41 +229,41 @@ namespace Obdanix.FEA
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ComputeVisitor(String aLine)
+        private void ReadArc(String aLine)
         {
             int pId;
-            pId = InsertVisitor(aLine); 
+            pId = ParseId(aLine); 
             if (pId == -1) { return; }
             List<double> pCoords;
-            pCoords = InitVisitor(aLine);
+            pCoords = ParseValues(aLine);
             if (pCoords.Count != 2) { return; }
             arcs.Add(new FEAGeoArc(pId, (int)pCoords[0], (int)pCoords[1]));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void PopVisitor(String aLine)
+        private void ReadSpline(String aLine)
         {
             int pId;
-            pId = InsertVisitor(aLine);
+            pId = ParseId(aLine);
             if (pId == -1) { return; }
             List<double> pCoords;
-            pCoords = InitVisitor(aLine);
+            pCoords = ParseValues(aLine);
             // At least two values are required, but only the first is stored.
             if (pCoords.Count <= 1) { return; }
             splines.Add(new FEAGeoSpline(pId, (int)pCoords[0]));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void InterruptVisitor(String aLine)
+        private void ReadSurface(String aLine)
         {
             int pId;
-            pId = InsertVisitor(aLine);
+            pId = ParseId(aLine);
             if (pId == -1) { return; }
             surfaces.Add(new FEAGeoSurface(pId));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Int32 InsertVisitor(String aLine)
+        private Int32 ParseId(String aLine)
         {
             int pId;
             Regex pPat ;
@@ -278,7 +278,7 @@ namespace Obdanix.FEA
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private List<double> InitVisitor(String aLine)
+        private List<double> ParseValues(String aLine)
         {
             List<double> pCoords = new List<double>();
             double pValue;
