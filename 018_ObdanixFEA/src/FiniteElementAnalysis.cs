@@ -86,7 +86,7 @@ namespace Obdanix.FEA
 
                 m_Load.LargeImageSource = WPFUtils.CreateBitmapImage("Obdanix.FEA.Images.FEA32x32.png");
 
-                m_Load.Click += new RoutedEventHandler(FillVisitor);
+                m_Load.Click += new RoutedEventHandler(OnLoadClick);
 
                 m_Group1.Items.Add(m_Load);
             }
@@ -181,7 +181,7 @@ namespace Obdanix.FEA
         }
 
         /// <summary>
-        /// -1 means no mode or load case has been reported yet. FillVisitor refuses to start in
+        /// -1 means no mode or load case has been reported yet. OnLoadClick refuses to start in
         /// that state.
         /// </summary>
         private int _modeOrLoadCaseValue = -1;
@@ -229,7 +229,7 @@ namespace Obdanix.FEA
         /// Runs when the ribbon button is clicked. A mode or load case value of -1 means the host
         /// has not reported one yet, so no analysis can be set up.
         /// </summary>
-        private void FillVisitor(object sender, RoutedEventArgs e)
+        private void OnLoadClick(object sender, RoutedEventArgs e)
         {
             if (_modeOrLoadCaseValue == -1)
             {
@@ -247,14 +247,14 @@ namespace Obdanix.FEA
             // closing that window without a choice (null) starts nothing.
             if (m_SelectedElements.Count == 1)
             {
-                SetupVisitor(m_SelectedElements[0]);
+                OpenAnalysis(m_SelectedElements[0]);
             }
             else if (m_SelectedElements.Count > 0)
             {
-                FEABaseTemplate feaValue = new SelectTemplateWindow(m_ObdanixApplication, m_SelectedElements).ShowModal();
-                if (feaValue != null)
+                FEABaseTemplate selectedTemplate = new SelectTemplateWindow(m_ObdanixApplication, m_SelectedElements).ShowModal();
+                if (selectedTemplate != null)
                 {
-                    SetupVisitor(feaValue);
+                    OpenAnalysis(selectedTemplate);
                 }
             }
 
@@ -265,7 +265,7 @@ namespace Obdanix.FEA
         /// <summary>
         /// Opens the FEA interface for the given template, either for an existing analysis or for a new one.
         /// </summary>
-        private void SetupVisitor(FEABaseTemplate aTemplate)
+        private void OpenAnalysis(FEABaseTemplate aTemplate)
         {
             FEABaseTemplate template;
             string defaultName, workingDirectory;
@@ -276,13 +276,13 @@ namespace Obdanix.FEA
             defaultName = m_eModule == default(ObdanixModule) ? "FEA" : "Analyse";
             workingDirectory = m_ProjectModel.GetCurrentStudyDirectory();
 
-            // MapVisitor returns null when the user cancels the choice of an earlier analysis, and
+            // ChooseExistingAnalysis returns null when the user cancels the choice of an earlier analysis, and
             // this stops the whole launch.
-            template = MapVisitor(aTemplate, workingDirectory);
+            template = ChooseExistingAnalysis(aTemplate, workingDirectory);
             if (template == null)
                 return;
 
-            // A non-empty analyseName is set only by MapVisitor on clones for folders that already
+            // A non-empty analyseName is set only by ChooseExistingAnalysis on clones for folders that already
             // exist on disk. The template passed in still has its own value, so this check depends
             // on how that template was built.
             if (!string.IsNullOrEmpty(template.analyseName))
@@ -371,46 +371,46 @@ namespace Obdanix.FEA
         /// and lets the user reuse one. It returns a clone for a reused analysis, the given
         /// template for a new one, or null on cancel.
         /// </summary>
-        private FEABaseTemplate MapVisitor(FEABaseTemplate aTemplate, string aDirectory)
+        private FEABaseTemplate ChooseExistingAnalysis(FEABaseTemplate aTemplate, string aDirectory)
         {
-            List<FEABaseTemplate> s = new List<FEABaseTemplate>();
+            List<FEABaseTemplate> candidateList = new List<FEABaseTemplate>();
 
-            string[] t = Directory.GetDirectories(aDirectory);
+            string[] directories = Directory.GetDirectories(aDirectory);
             int i = 0;
-            while (i < t.Length)
+            while (i < directories.Length)
             {
-                string modelName = t[i];
-                string analyseName = Path.GetFileName(modelName);
+                string analyseDirectory = directories[i];
+                string analyseName = Path.GetFileName(analyseDirectory);
 
                 // A subfolder counts as an analysis only if it holds a file named after the folder
                 // plus the template's extension. For example, folder "Run1" with extension ".inp"
                 // needs "Run1/Run1.inp".
-                if (File.Exists($@"{Path.Combine(modelName, analyseName)}{aTemplate.fileExtension}"))
+                if (File.Exists($@"{Path.Combine(analyseDirectory, analyseName)}{aTemplate.fileExtension}"))
                 {
                     // Each candidate is a clone, so setting its directory and name leaves the
                     // caller's template unchanged.
-                    FEABaseTemplate t2 = aTemplate.Clone();
-                    t2.workingDirectory = modelName;
-                    t2.analyseName = analyseName;
+                    FEABaseTemplate candidate = aTemplate.Clone();
+                    candidate.workingDirectory = analyseDirectory;
+                    candidate.analyseName = analyseName;
 
                     // Only analyses whose data file fits the current mode or load case and the
                     // current selection are offered.
-                    if (t2.IsDataFileSimilar(_modeOrLoadCaseValue, m_SelectionController))
+                    if (candidate.IsDataFileSimilar(_modeOrLoadCaseValue, m_SelectionController))
                     {
-                        s.Add(t2);
+                        candidateList.Add(candidate);
                     }
                 }
 
                 i++;
             }
 
-            if (s.Count > 0)
+            if (candidateList.Count > 0)
             {
-                SelectAnalysisWindow selectAnalysisWindow = new SelectAnalysisWindow(m_ObdanixApplication, s);
-                bool? flag = selectAnalysisWindow.ShowDialog();
+                SelectAnalysisWindow selectAnalysisWindow = new SelectAnalysisWindow(m_ObdanixApplication, candidateList);
+                bool? dialogResult = selectAnalysisWindow.ShowDialog();
                 // If the dialog is confirmed but nothing is selected, the plain template is
                 // returned, which leads to a new analysis.
-                if (flag.HasValue && flag == true)
+                if (dialogResult.HasValue && dialogResult == true)
                 {
                     FEABaseTemplate selectedTemplate = selectAnalysisWindow.GetSelectedTemplate();
                     if (selectedTemplate != null)
