@@ -51,9 +51,7 @@ namespace Obdanix.FEA
 
             while (i < pLines.Length)
             {
-                string pLine = pLines[i]; 
-
-                ParseFileLine(pLine);
+                ParseFileLine(pLines[i]);
                 i ++;
             } 
         }
