@@ -29,87 +29,87 @@ namespace Obdanix.MetaStructure.Core
 	public partial class StructureNodePage : Page, IObdanixLeftPage
 	{
 
-		private IObdanixApplication _PropertyBroadcaster;
-		private SelectionController m_ListenerBroadcaster;
-		private DrawController _StateBroadcaster;
-		private CommandController m_StubBroadcaster;
-		private SpecController producerBroadcaster;
+		private IObdanixApplication _Application;
+		private SelectionController m_SelectionController;
+		private DrawController _DrawController;
+		private CommandController m_CommandController;
+		private SpecController specController;
 
-		private TitlePage m_AuthenticationBroadcaster = null;
-		private MessagePage decoratorBroadcaster = null;
-		private bool containerBroadcaster = false;
-		private Node regBroadcaster = null;
+		private TitlePage m_TitlePage = null;
+		private MessagePage messagePage = null;
+		private bool isActive = false;
+		private Node selectedNode = null;
 
-		private Model m_ParamsBroadcaster;
+		private Model m_LinkedModel;
 
-		private int m_ConfigurationBroadcaster = 0;
-		private Double m_ConfigBroadcaster = 0;
+		private int m_LinkedStudyID = 0;
+		private Double m_PipeRadius = 0;
 
-		private double _ExceptionBroadcaster = 0;
+		private double _DefaultDistance = 0;
 
-		private Vector3D statusBroadcaster;
-		private List<Point3D> _PublisherBroadcaster = new List<Point3D>();
+		private Vector3D pipeDirection;
+		private List<Point3D> _Points = new List<Point3D>();
 
 		public StructureNodePage(CommandController aCommandController)
 		{
 			InitializeComponent();
-			this.m_StubBroadcaster = aCommandController;
-			this.m_AuthenticationBroadcaster = new TitlePage(string.Empty, string.Empty);
-			TitleFrame.Navigate(this.m_AuthenticationBroadcaster);
-			this.decoratorBroadcaster = new MessagePage();
-			MessageFrame.Navigate(this.decoratorBroadcaster);
+			this.m_CommandController = aCommandController;
+			this.m_TitlePage = new TitlePage(string.Empty, string.Empty);
+			TitleFrame.Navigate(this.m_TitlePage);
+			this.messagePage = new MessagePage();
+			MessageFrame.Navigate(this.messagePage);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetApplication(IObdanixApplication aApplication)
 		{
-			this._PropertyBroadcaster = aApplication;
+			this._Application = aApplication;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetSelectionController(SelectionController aSelectionController)
 		{
-			this.m_ListenerBroadcaster = aSelectionController;
+			this.m_SelectionController = aSelectionController;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetDrawController(DrawController aDrawController)
 		{
-			this._StateBroadcaster = aDrawController;
+			this._DrawController = aDrawController;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetCommandController(CommandController aCommandController)
 		{
-			this.m_StubBroadcaster = aCommandController;
+			this.m_CommandController = aCommandController;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetSpecificationController(SpecController aSpecController)
 		{
-			this.producerBroadcaster = aSpecController;
+			this.specController = aSpecController;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void TranslateAll()
 		{
-			m_AuthenticationBroadcaster.SetTitle(this._PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_TITLE"));
-			m_AuthenticationBroadcaster.SetDescription(this._PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_PAGE_DESC"));
-			decoratorBroadcaster.SetMessage(this._PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
-			CreateButton.Content = this._PropertyBroadcaster.GetTranslated("TRANS_CREATE");
+			m_TitlePage.SetTitle(this._Application.GetTranslated("TRANS_STRUCTNODE_TITLE"));
+			m_TitlePage.SetDescription(this._Application.GetTranslated("TRANS_STRUCTNODE_PAGE_DESC"));
+			messagePage.SetMessage(this._Application.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
+			CreateButton.Content = this._Application.GetTranslated("TRANS_CREATE");
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void InitializePage()
 		{
-			containerBroadcaster = true;
+			isActive = true;
 
 			// Each tooltip shows the model's length unit, since the distances are read in that
 			// unit.
-			TopTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
-			BottomTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
-			LeftTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
-			RightTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
+			TopTextBox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+			BottomTextBox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+			LeftTextBox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+			RightTextBox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
 			TopTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
 			BottomTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -122,72 +122,72 @@ namespace Obdanix.MetaStructure.Core
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void FinalizePage()
 		{
-			if(_StateBroadcaster != null)
+			if(_DrawController != null)
 			{
-				_StateBroadcaster.InvalidateScene(false);
+				_DrawController.InvalidateScene(false);
 			}
 			// With the flag cleared, DrawOverlay draws nothing, and SelectionChanged ignores
 			// further notifications.
-			containerBroadcaster = false;
+			isActive = false;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SelectionChanged()
 		{
-			if(m_ListenerBroadcaster == null || _StateBroadcaster == null)
+			if(m_SelectionController == null || _DrawController == null)
 			{
 				return;
 			}
-			if(producerBroadcaster == null || producerBroadcaster.currentPipingValues.MKS_SpecBeamSection == null)
+			if(specController == null || specController.currentPipingValues.MKS_SpecBeamSection == null)
 			{
 				return;
 			}
 			// This flag is true only between InitializePage and FinalizePage, so a hidden page
 			// ignores selection updates.
-			if(!containerBroadcaster)
+			if(!isActive)
 			{
 				return;
 			}
 
 			// Reset all state before validating. If the selection turns out invalid, no stale node
-			// or points survive, and AddSingleton does nothing while regBroadcaster is null.
-			regBroadcaster = null;
-			m_ParamsBroadcaster = null;
-			m_ConfigurationBroadcaster = 0;
-			_PublisherBroadcaster.Clear();
-			m_ConfigBroadcaster = 0;
+			// or points survive, and AddSingleton does nothing while selectedNode is null.
+			selectedNode = null;
+			m_LinkedModel = null;
+			m_LinkedStudyID = 0;
+			_Points.Clear();
+			m_PipeRadius = 0;
 			// The default offset is half the beam section height. For example, H = 300 gives 150
 			// in each text box.
-			_ExceptionBroadcaster = producerBroadcaster.currentPipingValues.MKS_SpecBeamSection.H / 2;
+			_DefaultDistance = specController.currentPipingValues.MKS_SpecBeamSection.H / 2;
 
 			MessageFrame.Height = 40;
-			decoratorBroadcaster.SetMessage(_PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
+			messagePage.SetMessage(_Application.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
 			MainPanel.Visibility = Visibility.Hidden;
 			CreateButton.Visibility = Visibility.Visible;
 
-			Node b;
-			if((m_ListenerBroadcaster.selectedList.Count == 1) && ((b = m_ListenerBroadcaster.selectedList[0] as Node) != null))
+			Node node;
+			if((m_SelectionController.selectedList.Count == 1) && ((node = m_SelectionController.selectedList[0] as Node) != null))
 			{
-				m_ParamsBroadcaster = ModelHelper.getLinkedModelWithSelection(b);
+				m_LinkedModel = ModelHelper.getLinkedModelWithSelection(node);
 				// Only nodes whose linked model is a piping study are accepted.
-				if(m_ParamsBroadcaster != null && ModelHelper.getLinkedModelType(m_ParamsBroadcaster) == ObdanixModule.Piping)
+				if(m_LinkedModel != null && ModelHelper.getLinkedModelType(m_LinkedModel) == ObdanixModule.Piping)
 				{
-					List<Restraint> validRestraintOnNode = ModelHelper.GetValidRestraintOnNode(b, m_ParamsBroadcaster);
-					Piping pipingOnNode = ModelHelper.FindFirstPipingOnNode(b);
+					List<Restraint> validRestraintOnNode = ModelHelper.GetValidRestraintOnNode(node, m_LinkedModel);
+					Piping pipingOnNode = ModelHelper.FindFirstPipingOnNode(node);
 					if(validRestraintOnNode.Count > 0 && pipingOnNode != null)
 					{
 						// A node that is already the external node of a NodeLink is refused, so
 						// its points are not created twice.
-						if(ReadSingleton(b) != null)
+						if(FindNodeLinkOf(node) != null)
 						{
-							decoratorBroadcaster.SetMessage(_PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_EXISTS"));
+							messagePage.SetMessage(_Application.GetTranslated("TRANS_STRUCTNODE_EXISTS"));
 						}
 						else
 						{
 							// Set the node before the check boxes and text boxes change. Their
 							// handlers return early while the node is null.
-							regBroadcaster = b;
-							m_ConfigurationBroadcaster = ModelHelper.getLinkedModelStudyID(m_ParamsBroadcaster);
+							selectedNode = node;
+							m_LinkedStudyID = ModelHelper.getLinkedModelStudyID(m_LinkedModel);
 
 							MessageFrame.Height = 0;
 							MainPanel.Visibility = Visibility.Visible;
@@ -197,16 +197,16 @@ namespace Obdanix.MetaStructure.Core
 							LeftCheckBox.IsChecked = true;
 							RightCheckBox.IsChecked = true;
 
-							TopTextBox.Text = _ExceptionBroadcaster.ToString();
-							BottomTextBox.Text = _ExceptionBroadcaster.ToString();
-							LeftTextBox.Text = _ExceptionBroadcaster.ToString();
-							RightTextBox.Text = _ExceptionBroadcaster.ToString();
+							TopTextBox.Text = _DefaultDistance.ToString();
+							BottomTextBox.Text = _DefaultDistance.ToString();
+							LeftTextBox.Text = _DefaultDistance.ToString();
+							RightTextBox.Text = _DefaultDistance.ToString();
 
-							m_ConfigBroadcaster = pipingOnNode.Section.Diameter / 2;
-							statusBroadcaster = new Vector3D(pipingOnNode.DL.X, pipingOnNode.DL.Y, pipingOnNode.DL.Z);
+							m_PipeRadius = pipingOnNode.Section.Diameter / 2;
+							pipeDirection = new Vector3D(pipingOnNode.DL.X, pipingOnNode.DL.Y, pipingOnNode.DL.Z);
 							// The direction is normalized so that the pipe's segment length does
 							// not scale the cross products below.
-							statusBroadcaster.Normalize();
+							pipeDirection.Normalize();
 
 							// Build the first preview explicitly, because setting IsChecked from
 							// code does not raise Click.
@@ -218,22 +218,22 @@ namespace Obdanix.MetaStructure.Core
 
 			// This runs for both valid and invalid selections. After a reset the radius shown is
 			// 0.
-			RayTextBlock.Text = String.Format("TRANS_STRUCTNODE_RAY", m_ConfigBroadcaster) + m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
+			RayTextBlock.Text = String.Format("TRANS_STRUCTNODE_RAY", m_PipeRadius) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
-			_StateBroadcaster.InvalidateScene(false);
+			_DrawController.InvalidateScene(false);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private NodeLink ReadSingleton(Node b)
+		private NodeLink FindNodeLinkOf(Node aNode)
 		{
 			// This is a linear scan over all model links, returning the first NodeLink whose
-			// external node is b.
-			foreach(Link link in m_ListenerBroadcaster.model.Links)
+			// external node is aNode.
+			foreach(Link link in m_SelectionController.model.Links)
 			{
 				NodeLink nodeLink;
 				if((nodeLink = (link as NodeLink)) != null)
 				{
-					if(nodeLink.ExternalNode == b)
+					if(nodeLink.ExternalNode == aNode)
 					{
 						return nodeLink;
 					}
@@ -243,39 +243,39 @@ namespace Obdanix.MetaStructure.Core
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void FillSingleton(object b, RoutedEventArgs e)
+		private void FillSingleton(object sender, RoutedEventArgs e)
 		{
-			if((regBroadcaster == null) && (_PublisherBroadcaster.Count > 0))
+			if((selectedNode == null) && (_Points.Count > 0))
 			{
 				return;
 			}
 
-			bool flag = false;
-			foreach(Point3D point in _PublisherBroadcaster)
+			bool nodeExists = false;
+			foreach(Point3D point in _Points)
 			{
 				// Finding one existing node within 1E-09 of any point cancels the whole batch, so
 				// no partial set is ever added.
-				if(ModelHelper.FindNode(m_ListenerBroadcaster.model, point.X, point.Y, point.Z, 1E-09) != null)
+				if(ModelHelper.FindNode(m_SelectionController.model, point.X, point.Y, point.Z, 1E-09) != null)
 				{
-					flag = true;
+					nodeExists = true;
 					break;
 				}
 			}
 
-			if(!flag)
+			if(!nodeExists)
 			{
 				// All points go in one command, so they are added, and undone, together.
-				AddNodesCommand aAdditionCommand = new AddNodesCommand(m_ListenerBroadcaster.model, _PublisherBroadcaster, this.producerBroadcaster.currentPipingValues);
+				AddNodesCommand aAdditionCommand = new AddNodesCommand(m_SelectionController.model, _Points, this.specController.currentPipingValues);
 
-				this.m_StubBroadcaster.AddCommand(aAdditionCommand);
+				this.m_CommandController.AddCommand(aAdditionCommand);
 				// Clearing the selection and notifying plugins runs SelectionChanged again, which
 				// resets this page to its not-valid state.
-				m_ListenerBroadcaster.UnselectList();
-				m_ListenerBroadcaster.NotifyAllPluginsFromSelectionChanged();
+				m_SelectionController.UnselectList();
+				m_SelectionController.NotifyAllPluginsFromSelectionChanged();
 			}
 			else
 			{
-				MessageBox.Show(_PropertyBroadcaster.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
+				MessageBox.Show(_Application.GetTranslated("TRANS_STRUCTNODE_NOTVALID"));
 			}
 		}
 
@@ -284,19 +284,19 @@ namespace Obdanix.MetaStructure.Core
 		{
 			// The overlay is shown only while the page is active, even if points remain in the
 			// list.
-			if(containerBroadcaster)
+			if(isActive)
 			{
-				foreach(Point3D point in _PublisherBroadcaster)
+				foreach(Point3D point in _Points)
 				{
-					_StateBroadcaster.DrawSquareOverlay(point.X, point.Y, point.Z, 10, Color.Black, 1f);
+					_DrawController.DrawSquareOverlay(point.X, point.Y, point.Z, 10, Color.Black, 1f);
 				}
 			}
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void AddSingleton(object b, RoutedEventArgs e)
+		private void AddSingleton(object sender, RoutedEventArgs e)
 		{
-			if(regBroadcaster == null)
+			if(selectedNode == null)
 			{
 				return;
 			}
@@ -310,15 +310,15 @@ namespace Obdanix.MetaStructure.Core
 
 			// The points are rebuilt from scratch on every edit, so the list always matches the
 			// current check boxes and texts.
-			_PublisherBroadcaster.Clear();
+			_Points.Clear();
 
 			// Whether "up" is Z or Y depends on the model's vertical-axis setting.
-			Vector3D stepVector = m_ListenerBroadcaster.model.ZVertical ? _StateBroadcaster.AxisZ : _StateBroadcaster.AxisY;
+			Vector3D stepVector = m_SelectionController.model.ZVertical ? _DrawController.AxisZ : _DrawController.AxisY;
 
 			// The pipe direction crossed with the model's vertical axis gives the horizontal
 			// sideways direction. It is zero when the pipe runs parallel to the vertical axis, so
 			// the X axis is used instead to keep a usable frame.
-			Vector3D onFlatVector = Vector3D.CrossProduct(statusBroadcaster, stepVector);
+			Vector3D onFlatVector = Vector3D.CrossProduct(pipeDirection, stepVector);
 			if(onFlatVector.Length == 0)
 			{
 				onFlatVector = new Vector3D(1, 0, 0);
@@ -328,7 +328,7 @@ namespace Obdanix.MetaStructure.Core
 			// This vector is perpendicular to both the pipe and the sideways direction, so for a
 			// horizontal pipe it points straight up. Both inputs are orthogonal unit vectors, so
 			// its length is already 1.
-			Vector3D upVector = Vector3D.CrossProduct(onFlatVector, statusBroadcaster);
+			Vector3D upVector = Vector3D.CrossProduct(onFlatVector, pipeDirection);
 
 			double d;
 			// Text that fails to parse with the current culture silently drops that point. It does
@@ -338,23 +338,23 @@ namespace Obdanix.MetaStructure.Core
 				// Each point sits at the pipe radius plus the entered distance from the node
 				// centre. For example, a diameter of 200 gives a radius of 100, and with 50
 				// entered the point lands 150 from the node.
-				_PublisherBroadcaster.Add(new Point3D(regBroadcaster.Coor.X + upVector.X * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Y + upVector.Y * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Z + upVector.Z * (m_ConfigBroadcaster + d)));
+				_Points.Add(new Point3D(selectedNode.Coor.X + upVector.X * (m_PipeRadius + d), selectedNode.Coor.Y + upVector.Y * (m_PipeRadius + d), selectedNode.Coor.Z + upVector.Z * (m_PipeRadius + d)));
 			}
 			if(BottomCheckBox.IsChecked.Value && double.TryParse(BottomTextBox.Text, out d))
 			{
 				// Bottom mirrors top through the node, and right mirrors left in the same way.
-				_PublisherBroadcaster.Add(new Point3D(regBroadcaster.Coor.X - upVector.X * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Y - upVector.Y * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Z - upVector.Z * (m_ConfigBroadcaster + d)));
+				_Points.Add(new Point3D(selectedNode.Coor.X - upVector.X * (m_PipeRadius + d), selectedNode.Coor.Y - upVector.Y * (m_PipeRadius + d), selectedNode.Coor.Z - upVector.Z * (m_PipeRadius + d)));
 			}
 			if(LeftCheckBox.IsChecked.Value && double.TryParse(LeftTextBox.Text, out d))
 			{
-				_PublisherBroadcaster.Add(new Point3D(regBroadcaster.Coor.X + onFlatVector.X * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Y + onFlatVector.Y * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Z + onFlatVector.Z * (m_ConfigBroadcaster + d)));
+				_Points.Add(new Point3D(selectedNode.Coor.X + onFlatVector.X * (m_PipeRadius + d), selectedNode.Coor.Y + onFlatVector.Y * (m_PipeRadius + d), selectedNode.Coor.Z + onFlatVector.Z * (m_PipeRadius + d)));
 			}
 			if(RightCheckBox.IsChecked.Value && double.TryParse(RightTextBox.Text, out d))
 			{
-				_PublisherBroadcaster.Add(new Point3D(regBroadcaster.Coor.X - onFlatVector.X * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Y - onFlatVector.Y * (m_ConfigBroadcaster + d), regBroadcaster.Coor.Z - onFlatVector.Z * (m_ConfigBroadcaster + d)));
+				_Points.Add(new Point3D(selectedNode.Coor.X - onFlatVector.X * (m_PipeRadius + d), selectedNode.Coor.Y - onFlatVector.Y * (m_PipeRadius + d), selectedNode.Coor.Z - onFlatVector.Z * (m_PipeRadius + d)));
 			}
 
-			this._StateBroadcaster.InvalidateScene(false);
+			this._DrawController.InvalidateScene(false);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
