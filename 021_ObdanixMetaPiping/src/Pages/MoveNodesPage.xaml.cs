@@ -216,15 +216,15 @@ namespace Obdanix.MetaPiping.Pages
         {
             var lIsValid = true;
             var lHasAdjacentBend = false;
-            var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
-            var lList1 = new List<Bend>();
-            foreach (var lNode in lList)
+            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+            var lBends = new List<Bend>();
+            foreach (var lNode in lSelectedNodes)
             {
                 foreach (var lBend in ModelHelper.FindBendsOnNode(this.m_SelectionController.model, lNode))
                 {
-                    if (!lList1.Contains(lBend))
+                    if (!lBends.Contains(lBend))
                     {
-                        lList1.Add(lBend);
+                        lBends.Add(lBend);
                     }
 
                     // Any bend reached here marks the whole selection as having an adjacent bend.
@@ -243,11 +243,11 @@ namespace Obdanix.MetaPiping.Pages
 
             if (lHasAdjacentBend)
             {
-                foreach (var lBend in lList1)
+                foreach (var lBend in lBends)
                 {
                     // Each bend must have both end nodes in the selection. Otherwise moving one
                     // end and not the other would deform the bend.
-                    if (!lList.Contains(lBend.Node1) || !lList.Contains(lBend.Node2))
+                    if (!lSelectedNodes.Contains(lBend.Node1) || !lSelectedNodes.Contains(lBend.Node2))
                     {
                         lIsValid = false;
                     }
@@ -311,8 +311,8 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (this.IsBendSelectionValid())
                         {
-                            var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
-                            foreach (var lNode in lList)
+                            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                            foreach (var lNode in lSelectedNodes)
                             {
                                 this.m_PreviewPoints.Add(new Point3D(lNode.Coor.X + lDx, lNode.Coor.Y + lDy, lNode.Coor.Z + lDz));
                             }
@@ -334,8 +334,8 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (this.IsBendSelectionValid())
                         {
-                            var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
-                            foreach (var lNode in lList)
+                            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                            foreach (var lNode in lSelectedNodes)
                             {
                                 Obdanix.Helper.Geometry.RotateAroundAxis(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lCx, lCy, lCz, lIsAxisX, lIsAxisY, lIsAxisZ, lAngle, out lX, out lY, out lZ);
                                 this.m_PreviewPoints.Add(new Point3D(lX, lY, lZ));
@@ -380,8 +380,8 @@ namespace Obdanix.MetaPiping.Pages
                     // it still mirrors across a plane through the origin.
                     if (this.IsBendSelectionValid())
                     {
-                        var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
-                        foreach (var lNode in lList)
+                        var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                        foreach (var lNode in lSelectedNodes)
                         {
                             Obdanix.Helper.Geometry.Mirror(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lNormalX, lNormalY, lNormalZ, lNegatedParameter, out lX, out lY, out lZ);
                             this.m_PreviewPoints.Add(new Point3D(lX, lY, lZ));
@@ -473,9 +473,9 @@ namespace Obdanix.MetaPiping.Pages
                     double.TryParse(this.XCTextBox.Text, out var lCx);
                     double.TryParse(this.YCTextBox.Text, out var lCy);
                     double.TryParse(this.ZCTextBox.Text, out var lCz);
-                    double.TryParse(this.AngleTextBox.Text, out var lAngleTextBox);
+                    double.TryParse(this.AngleTextBox.Text, out var lAngle);
 
-                    if ((lAngleTextBox == 0))
+                    if ((lAngle == 0))
                     {
                         MessageBox.Show(this.m_Application.GetTranslated("C5322634F5A0F7E3849B26C7242E6338"));
                         return;
@@ -492,7 +492,7 @@ namespace Obdanix.MetaPiping.Pages
                     // 2=Z), then angle. The axis is passed as an index, not the unit vector the
                     // preview uses.
                     lParametersList.Add((double)this.AxisComboBox.SelectedIndex);
-                    lParametersList.Add(lAngleTextBox);
+                    lParametersList.Add(lAngle);
 
                     lCommand = new MoveNodesCommand(this.m_SelectionController.model,
                         new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>()),

@@ -345,14 +345,14 @@ namespace Obdanix.MetaPiping.Pages
 
             // Collects the nodes of the selected restraints for the attached element lookup. Items
             // that are not Restraint add no node.
-            var restraints = new List<Node>();
+            var restraintNodes = new List<Node>();
             foreach (var item in selectionController.selectedList) 
             {
 
                 var restraint = item as Restraint;
                 if (restraint != null)
                 {
-                    restraints.Add(restraint.Node);
+                    restraintNodes.Add(restraint.Node);
                 }                
             }
             
@@ -379,7 +379,7 @@ namespace Obdanix.MetaPiping.Pages
                     command = new ModifyRestraintToNonLinearRestraintCommand(
                     selectionController.model, selectionController.selectedList.Cast<Restraint>().ToList(),
                     localCoordinatePage.GetSelectedCoordinateSystem(),
-                    localCoordinatePage.GetSelectedAttachedElements(restraints),
+                    localCoordinatePage.GetSelectedAttachedElements(restraintNodes),
                     Level.Text,
                     dx, dy, dz, sp,
                     gapm, K1m, K2m, FLm, gapp, K1p, K2p, FLp, mu,
@@ -395,7 +395,7 @@ namespace Obdanix.MetaPiping.Pages
                 command = new ModifyRestraintsToRestraintCommand(
                     selectionController.model, selectionController.selectedList.Cast<Restraint>().ToList(),
                     localCoordinatePage.GetSelectedCoordinateSystem(),
-                    localCoordinatePage.GetSelectedAttachedElements(restraints),
+                    localCoordinatePage.GetSelectedAttachedElements(restraintNodes),
                     Level.Text,
                     dx, dy, dz, sp,
                     layerController.CurrentLayer, label);
