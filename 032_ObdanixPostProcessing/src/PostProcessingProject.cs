@@ -21,49 +21,49 @@ namespace Obdanix.PostProcessing
 		{
 			#region Context
 
-			Dictionary<string, object> list = null;
+			Dictionary<string, object> dictionary = null;
 			if (!ProcessMapping.FindUtils(56))
 			{
-				list = new Dictionary<string, object>();
-				list.Add(ProcessMapping.HiddenString(1108), this.Number);
-				list.Add(ProcessMapping.HiddenString(1112), this.Groups);
+				dictionary = new Dictionary<string, object>();
+				dictionary.Add(ProcessMapping.HiddenString(1108), this.Number);
+				dictionary.Add(ProcessMapping.HiddenString(1112), this.Groups);
 				// Multipliers are written only if at least one is non-zero; an all-zero array is
 				// omitted and left at its existing values on load.
 				if ((from m in this.Multipliers
 					where m != (double) 0
 					select m).Any<double>())
 				{
-					list.Add(ProcessMapping.HiddenString(1116), this.Multipliers);
+					dictionary.Add(ProcessMapping.HiddenString(1116), this.Multipliers);
 				}
 				// RefCase, Method, DisableOutput, Level, Title and AddLines are written only when
 				// they differ from the defaults SetProperties restores when the key is absent (0,
 				// Multiply, false, space, empty), so omitting them round-trips to the same values.
 				if (this.RefCase != 0)
 				{
-					list.Add(ProcessMapping.HiddenString(1120), this.RefCase);
+					dictionary.Add(ProcessMapping.HiddenString(1120), this.RefCase);
 				}
 				if (this.Method != GroupCombinationMethod.Multiply)
 				{
-					list.Add(ProcessMapping.HiddenString(1124), this.Method);
+					dictionary.Add(ProcessMapping.HiddenString(1124), this.Method);
 				}
 			}
 			if (this.DisableOutput)
 			{
-				list.Add(ProcessMapping.HiddenString(1128), this.DisableOutput);
+				dictionary.Add(ProcessMapping.HiddenString(1128), this.DisableOutput);
 			}
 			if (this.Level != ' ')
 			{
-				list.Add(ProcessMapping.HiddenString(1132), this.Level);
+				dictionary.Add(ProcessMapping.HiddenString(1132), this.Level);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				list.Add(ProcessMapping.HiddenString(1136), this.Title);
+				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			if (!string.IsNullOrEmpty(this.AddLines))
 			{
-				list.Add(ProcessMapping.HiddenString(1140), this.AddLines);
+				dictionary.Add(ProcessMapping.HiddenString(1140), this.AddLines);
 			}
-			return list;
+			return dictionary;
 			#endregion
 		}
 
@@ -74,24 +74,24 @@ namespace Obdanix.PostProcessing
 
 			if (!(ProcessMapping.FindUtils(60))) return;
 			this.Number = (int) properties[ProcessMapping.HiddenString(1108)];
-			int num = 0;
+			int index = 0;
 			// Stored groups are copied into the existing Groups array by position; the array must
 			// already be at least as long as the stored list, and entries beyond it keep their
 			// current values.
-			foreach (object obj2 in (List<object>) properties[ProcessMapping.HiddenString(1112)])
+			foreach (object group in (List<object>) properties[ProcessMapping.HiddenString(1112)])
 			{
-				this.Groups[num] = (int) obj2;
-				num++;
+				this.Groups[index] = (int) group;
+				index++;
 			}
 			if (properties.TryGetValue(ProcessMapping.HiddenString(1116), out var value))
 			{
-				num = 0;
+				index = 0;
 				// Multipliers are copied into the existing array by position, so it must already
 				// be allocated with enough room.
-				foreach (object obj3 in (List<object>) value)
+				foreach (object multiplier in (List<object>) value)
 				{
-					this.Multipliers[num] = (double) obj3;
-					num++;
+					this.Multipliers[index] = (double) multiplier;
+					index++;
 				}
 			}
 			this.Method = properties.TryGetValue(ProcessMapping.HiddenString(1124), out value) ? ((GroupCombinationMethod) value) : GroupCombinationMethod.Multiply;
@@ -162,17 +162,17 @@ namespace Obdanix.PostProcessing
 			{
 				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
-			var list = new List<Dictionary<string, double>>();
+			var points = new List<Dictionary<string, double>>();
 			// Points are written in ascending temperature order because SortedList keeps its keys
 			// sorted.
 			for (int index = 0; index < this.Values.Count; index++)
 			{
-				var dictionary2 = new Dictionary<string, double>();
-				dictionary2[ProcessMapping.HiddenString(1148)] = this.Values.Keys[index];
-				dictionary2[ProcessMapping.HiddenString(1152)] = this.Values.Values[index];
-				list.Add(dictionary2);
+				var point = new Dictionary<string, double>();
+				point[ProcessMapping.HiddenString(1148)] = this.Values.Keys[index];
+				point[ProcessMapping.HiddenString(1152)] = this.Values.Values[index];
+				points.Add(point);
 			}
-			dictionary.Add(ProcessMapping.HiddenString(1156), list);
+			dictionary.Add(ProcessMapping.HiddenString(1156), points);
 			return dictionary;
 			#endregion
 		}
@@ -187,11 +187,11 @@ namespace Obdanix.PostProcessing
 			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out var value) ? ((string) value) : "";
 			// Each point is read back as a dictionary holding a temperature and a pressure,
 			// mirroring the list of pairs written by GetProperties.
-			foreach (Dictionary<string, object> dictionary in (List<object>) properties[ProcessMapping.HiddenString(1156)])
+			foreach (Dictionary<string, object> point in (List<object>) properties[ProcessMapping.HiddenString(1156)])
 			{
 				// SortedList.Add throws on a duplicate temperature, so a stored curve with two
 				// points at the same temperature fails to load.
-				this.Values.Add((double) dictionary[ProcessMapping.HiddenString(1148)], (double) dictionary[ProcessMapping.HiddenString(1152)]);
+				this.Values.Add((double) point[ProcessMapping.HiddenString(1148)], (double) point[ProcessMapping.HiddenString(1152)]);
 			}
 			#endregion
 		}

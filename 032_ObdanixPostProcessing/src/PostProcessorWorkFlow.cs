@@ -310,7 +310,7 @@ namespace Obdanix.PostProcessing
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnAddPostProcessingNodeClick(object sender, RoutedEventArgs e)
         {
-            GraphNodeModel graph;
+            GraphNodeModel nodeModel;
             double x = 0D, y = 0D;
 
             if (FindUtils(96))
@@ -321,13 +321,13 @@ namespace Obdanix.PostProcessing
                     // new node is placed at (500, 150).
                     m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(HiddenString(1644), out x, out y);
 
-                    graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(HiddenString(1624)), HiddenString(1624), x + 400D, y + 50);
+                    nodeModel = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(HiddenString(1624)), HiddenString(1624), x + 400D, y + 50);
                     // Three empty entries are added so OnInitializeObject can read NodeDatas[0]
                     // through [2] as file name, title and result file name without going out of
                     // range.
-                    graph.NodeDatas.Add("");
-                    graph.NodeDatas.Add("");
-                    graph.NodeDatas.Add("");
+                    nodeModel.NodeDatas.Add("");
+                    nodeModel.NodeDatas.Add("");
+                    nodeModel.NodeDatas.Add("");
 
                     m_ProjectWorkflowPage.graphViewModel.AddGraphConnection(HiddenString(1644), HiddenString(1648), HiddenString(1652), HiddenString(1656));
                     // The graph is saved before it is refreshed, so the redraw works from the
