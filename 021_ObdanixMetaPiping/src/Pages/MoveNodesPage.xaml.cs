@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Pages
             // An empty selection, a selection with anything but nodes, and nodes from another
             // model each hide the move panel. They also restore the 40-high message frame. Only a
             // valid selection collapses the frame to 0.
-            if (((List<object>)this.m_SelectionController.selectedList).Count <= 0)
+            if (this.m_SelectionController.selectedList.Count <= 0)
             {
                 if (this.m_Application != null)
                 {
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             var lIsValid = true;
             var lHasAdjacentBend = false;
-            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+            var lSelectedNodes = new List<Node>(this.m_SelectionController.selectedList.Cast<Node>());
             var lBends = new List<Bend>();
             foreach (var lNode in lSelectedNodes)
             {
@@ -311,7 +311,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (this.IsBendSelectionValid())
                         {
-                            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                            var lSelectedNodes = new List<Node>(this.m_SelectionController.selectedList.Cast<Node>());
                             foreach (var lNode in lSelectedNodes)
                             {
                                 this.m_PreviewPoints.Add(new Point3D(lNode.Coor.X + lDx, lNode.Coor.Y + lDy, lNode.Coor.Z + lDz));
@@ -334,7 +334,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (this.IsBendSelectionValid())
                         {
-                            var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                            var lSelectedNodes = new List<Node>(this.m_SelectionController.selectedList.Cast<Node>());
                             foreach (var lNode in lSelectedNodes)
                             {
                                 Obdanix.Helper.Geometry.RotateAroundAxis(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lCx, lCy, lCz, lIsAxisX, lIsAxisY, lIsAxisZ, lAngle, out lX, out lY, out lZ);
@@ -380,7 +380,7 @@ namespace Obdanix.MetaPiping.Pages
                     // it still mirrors across a plane through the origin.
                     if (this.IsBendSelectionValid())
                     {
-                        var lSelectedNodes = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
+                        var lSelectedNodes = new List<Node>(this.m_SelectionController.selectedList.Cast<Node>());
                         foreach (var lNode in lSelectedNodes)
                         {
                             Obdanix.Helper.Geometry.Mirror(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lNormalX, lNormalY, lNormalZ, lNegatedParameter, out lX, out lY, out lZ);
@@ -459,7 +459,7 @@ namespace Obdanix.MetaPiping.Pages
                     lParametersList.Add(lDz);
 
                     lCommand = new MoveNodesCommand(this.m_SelectionController.model,
-                        new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>()),
+                        new List<Node>(this.m_SelectionController.selectedList.Cast<Node>()),
                         MoveMode.Translate, lParametersList, true);
                     this.m_CommandController.AddCommand(lCommand);
 
@@ -495,7 +495,7 @@ namespace Obdanix.MetaPiping.Pages
                     lParametersList.Add(lAngle);
 
                     lCommand = new MoveNodesCommand(this.m_SelectionController.model,
-                        new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>()),
+                        new List<Node>(this.m_SelectionController.selectedList.Cast<Node>()),
                         MoveMode.Rotate, lParametersList, true);
                     this.m_CommandController.AddCommand(lCommand);
 
@@ -526,7 +526,7 @@ namespace Obdanix.MetaPiping.Pages
                     lParametersList.Add(lNegatedParameter);
 
                     lCommand = new MoveNodesCommand(this.m_SelectionController.model,
-                        new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>()),
+                        new List<Node>(this.m_SelectionController.selectedList.Cast<Node>()),
                         MoveMode.Mirror, lParametersList, true);
                     this.m_CommandController.AddCommand(lCommand);
 
