@@ -718,6 +718,7 @@ namespace Obdanix.MetaStructure.GridEditor
 
             changing = true;
             currentTextBoxChanged = false;
+            currentCommand = null;
             // When another text box takes over, a synthetic Return is raised on the previous one
             // so its pending value is turned into a command before the current box is replaced.
             if (currentTextBox != null)
