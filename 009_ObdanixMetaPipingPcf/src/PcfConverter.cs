@@ -891,7 +891,7 @@ namespace Obdanix.MetaPiping.Pcf
                     s.Tees.Add(n3, tee);
                 }
             }
-            else if (branchbool & b4bool && section1 == null && section2 != null)
+            else if (branchbool & b4bool & !b5bool && section1 == null && section2 != null)
             {
                 Node n3 = FindOrCreateNode(s, branch);
                 Node n4 = FindOrCreateNode(s, node3);
