@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.Columns5[0].Width = 170.0;
             if (SpecificationTreeView.Columns5.Count == 1)
             {
-                foreach (double width in new[] { 110.0, 110.0, 70.0 })
+                foreach (double width in new[] { 110.0, 110.0, 70.0, 110.0 })
                     SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
 
