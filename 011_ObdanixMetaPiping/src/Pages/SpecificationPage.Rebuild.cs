@@ -130,12 +130,17 @@ namespace Obdanix.MetaPiping.Pages
                 foreach (double width in new[] { 110.0, 110.0, 70.0 })
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
 
-                // Reducer rows set up columns 0 to 5, which need these two extra columns. Without
-                // them the set has only four columns.
+                // Reducer rows set up columns 0 to 5, which need these two extra columns. For
+                // other specifications they are still created with zero width.
                 if (_specificationLibraryModel.IsClass1())
                 {
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+                }
+                else
+                {
+                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
+                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
                 }
             }
 
