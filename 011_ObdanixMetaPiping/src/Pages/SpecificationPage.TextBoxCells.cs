@@ -76,9 +76,13 @@ namespace Obdanix.MetaPiping.Pages
             {
                 case 4:
                     {
-                        // Unlike column 6, this case does not check for a null material, so an
-                        // unknown material description makes GetFamily throw here.
+                        // As in column 6, an unknown material description leaves textBox
+                        // unchanged.
                         MaterialModel material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
+                        if (material == null)
+                        {
+                            break;
+                        }
                         MaterialFamily family = material.GetFamily();
                         // The mismatch field stays editable if the connection and material family
                         // allow either a mismatch or a fillet.
