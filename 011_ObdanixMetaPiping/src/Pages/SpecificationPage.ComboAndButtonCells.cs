@@ -26,6 +26,8 @@ namespace Obdanix.MetaPiping.Pages
             if (key == Lists.MethodDispatcher.HiddenString(1404))
             {
                 var task = (Core.SpecificationFlange)item.Tag;
+                if (_pipingLibraryModel == null)
+                    return;
                 if (column == 1)
                 {
                     var list = _pipingLibraryModel.GetFlangeNominalPressionBySize(task.DN);
@@ -92,7 +94,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 var index = comboBox.Items.IndexOf(_specificationLibraryModel.PipeLibrary);
                 // The saved library is not among those found for these units. Select the
-                // placeholder and drop the manager, which the flange and pipe PN lists read from.
+                // placeholder and drop the manager, so the flange and pipe PN lists stay empty.
                 if (index == -1)
                 {
                     comboBox.SelectedIndex = 0;
@@ -188,6 +190,8 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 1:
                         {
+                            if (_pipingLibraryModel == null)
+                                break;
                             var list = _pipingLibraryModel.GetAllPNOfGroup(pipe.DN);
                             foreach (var i_local_string_item in list)
                             {
