@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 var index = comboBox.Items.IndexOf(_specificationLibraryModel.MaterialLibrary);
                 // The saved material library is not found. Select the placeholder and clear
-                // _materialLibraryModel, which the pipe material, connection and weld lists read from.
+                // _materialLibraryModel, so the pipe material, connection and weld lists stay empty.
                 if (index == -1)
                 {
                     comboBox.SelectedIndex = 0;
@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     case 5:
                         {
-                            var material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
+                            var material = _materialLibraryModel?.GetMaterialByDescription(pipe.Material);
                             if (material == null)
                                 break;
                             // Plastic and composite pipes are forced to a straight long weld and
@@ -204,6 +204,8 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 2:
                         {
+                            if (_materialLibraryModel == null)
+                                break;
                             var list3 = _materialLibraryModel.GetAllMaterialDescriptions();
                             foreach (var i_local_string_item in list3)
                             {
@@ -214,7 +216,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 3:
                         {
-                            var material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
+                            var material = _materialLibraryModel?.GetMaterialByDescription(pipe.Material);
                             if (material == null)
                                 break;
                             var matFamilies = Core.ConnectionHelper.GetConnectionTypeTexts(_application, material.GetFamily(), false);

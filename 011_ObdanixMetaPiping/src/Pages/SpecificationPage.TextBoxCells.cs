@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // As in column 6, an unknown material description leaves textBox
                         // unchanged.
-                        MaterialModel material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
+                        MaterialModel material = _materialLibraryModel?.GetMaterialByDescription(pipe.Material);
                         if (material == null)
                         {
                             break;
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // If no material matches the description, the case exits before changing
                         // textBox's IsEnabled or Text, and before changing the pipe.
-                        MaterialModel material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
+                        MaterialModel material = _materialLibraryModel?.GetMaterialByDescription(pipe.Material);
                         if (material == null)
                         {
                             break;
