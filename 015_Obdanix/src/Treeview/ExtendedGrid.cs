@@ -33,16 +33,16 @@ namespace Obdanix.Treeview
             base.OnRender(dc);
             Pen pen = new Pen(Brushes.Gray, 1);
 
-            // Each line is placed at that column's own width plus the left margin, not at a
-            // running total, so with two columns of 30 and 200 and a margin of 0 the lines are at
-            // x=30 and x=200.
+            // Each line is placed at that column's right edge (its offset plus its width) plus the
+            // left margin, so with two columns of 30 and 200 and a margin of 0 the lines are at
+            // x=30 and x=230.
             if (ShowVerticalLines)
                 foreach (ColumnDefinition columnDefinition in ColumnDefinitions)
-                    dc.DrawLine(pen, new Point((columnDefinition.ActualWidth + Margin.Left) * 1, 0), new Point((columnDefinition.ActualWidth + Margin.Left) * 1, this.ActualHeight));
+                    dc.DrawLine(pen, new Point((columnDefinition.Offset + columnDefinition.ActualWidth + Margin.Left) * 1, 0), new Point((columnDefinition.Offset + columnDefinition.ActualWidth + Margin.Left) * 1, this.ActualHeight));
 
             if (ShowHorizontalLines)
                 foreach (RowDefinition rowDefinition in RowDefinitions)
-                    dc.DrawLine(pen, new Point(0, (rowDefinition.ActualHeight + Margin.Top) * 1), new Point(this.ActualWidth, (rowDefinition.ActualHeight + Margin.Top) * 1));
+                    dc.DrawLine(pen, new Point(0, (rowDefinition.Offset + rowDefinition.ActualHeight + Margin.Top) * 1), new Point(this.ActualWidth, (rowDefinition.Offset + rowDefinition.ActualHeight + Margin.Top) * 1));
         }
     }
 }
