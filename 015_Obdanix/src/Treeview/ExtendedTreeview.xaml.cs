@@ -429,8 +429,8 @@ namespace Obdanix.Treeview
         /// </summary>
         private void ShowInsertPlaceholder(InsertPosition position)
         {
-            // Throws if this tree is not a descendant of the main window.
-            Point relativePoint = this.TransformToAncestor(Application.Current.MainWindow)
+            // Relative to the root of the window or popup that hosts this tree.
+            Point relativePoint = this.TransformToAncestor(PresentationSource.FromVisual(this).RootVisual)
                           .Transform(new Point(0, 0));
             if (position != null)
             {
