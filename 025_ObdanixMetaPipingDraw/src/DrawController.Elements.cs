@@ -966,8 +966,8 @@ namespace Obdanix.MetaPiping.Draw
                             }
 
                             // The end direction is found the same way, with node2 checked first.
-                            // The node1 fallback is also reversed, so both fallbacks give a
-                            // direction that is not the plain neighbour direction.
+                            // Only the node2 neighbour's direction is reversed, so every case
+                            // runs from node1 towards node2 like the start direction.
                             Element opposite2 = ModelHelper.FindOppositeElement(reducer.Node2, reducer);
                             if (opposite2 != null)
                             {
@@ -980,7 +980,6 @@ namespace Obdanix.MetaPiping.Draw
                                 if (element != null)
                                 {
                                     vec2 = ModelHelper.CalculateExtremityDirection(reducer.Node1, element);
-                                    vec2.Negate();
                                 }
                                 else
                                 {
