@@ -69,8 +69,8 @@ namespace Obdanix.MetaPiping.Draw {
             // give min(-0.05, -0.25) = -0.25.
             double k = Math.Min ( -c - aAnchorPlate.AttachCG.X, -aAnchorPlate.bp / 2 - c - aAnchorPlate.AttachCG.X );
             double l = Math.Min ( -f - aAnchorPlate.AttachCG.Y, -aAnchorPlate.hp / 2 - f - aAnchorPlate.AttachCG.Y );
-            double m = Math.Max ( d + aAnchorPlate.AttachCG.X, aAnchorPlate.bp / 2 + d + aAnchorPlate.AttachCG.X );
-            double n = Math.Max ( e + aAnchorPlate.AttachCG.Y, aAnchorPlate.hp / 2 + e + aAnchorPlate.AttachCG.Y );
+            double m = Math.Max ( d - aAnchorPlate.AttachCG.X, aAnchorPlate.bp / 2 + d - aAnchorPlate.AttachCG.X );
+            double n = Math.Max ( e - aAnchorPlate.AttachCG.Y, aAnchorPlate.hp / 2 + e - aAnchorPlate.AttachCG.Y );
             double p = m - k;
             double q = n - l;
             // A 2.5% margin on each side keeps outline strokes and labels off the canvas border; p
