@@ -30,6 +30,8 @@ namespace Obdanix.MetaPiping.Pages
 
         private double mElementLength;
 
+        private Node mNode;
+
         System.Collections.Generic.List<string> mInsertList;
 
         /// General Event
@@ -102,15 +104,16 @@ namespace Obdanix.MetaPiping.Pages
             ModelHelper.CalculateDirection(aNode, ref this.mChange, null);
             this.mDrawController.InvalidateScene(false);
 
-            // An unchanged length skips rebuilding the combo, so the list and current selection
-            // are kept; the arrow origin and direction above are still refreshed for the new node.
-            if (this.mElementLength == aElementLength)
+            // An unchanged length on the same node skips rebuilding the combo, so the list and current
+            // selection are kept; the arrow origin and direction above are still refreshed.
+            if (this.mElementLength == aElementLength && this.mNode == aNode)
             {
                 return;
             }
 
             // Guarda la longitud del elemento
             this.mElementLength = aElementLength;
+            this.mNode = aNode;
             this.Combo.Items.Clear();
 
             // Zero, negative or NaN lengths leave the combo empty, so no item is selected and
