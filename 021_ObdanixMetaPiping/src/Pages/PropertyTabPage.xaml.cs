@@ -674,9 +674,6 @@ namespace Obdanix.MetaPiping.Pages
       if (m_Controller.GetSelectionController().model == null)
         return;
 
-      if (rowObject == null)
-        return;
-
       Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.SDK.ObdanixModule movingModule = m_Controller.GetDrawController().currentModule;
