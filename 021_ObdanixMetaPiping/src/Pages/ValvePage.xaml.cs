@@ -614,8 +614,7 @@ namespace Obdanix.MetaPiping.Pages
             Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
             Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
             // An unparsable or empty thickness falls back to 3, and then goes through the same
-            // unit conversion as typed values. InsertValve and Modify_Click instead use a raw 3
-            // for an empty field without converting it.
+            // unit conversion as typed values, as in InsertValve and Modify_Click.
             if (!double.TryParse(this.Thickness.Text, out Thickness))
             {
                 Thickness = 3;
@@ -701,7 +700,7 @@ namespace Obdanix.MetaPiping.Pages
             X = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
             Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
             Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
-            Thickness = this.Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, this.Thickness.Text);
+            Thickness = this.Thickness.Text == "" ? m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, 3) : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, this.Thickness.Text);
 
             m_LocalXPage.GetValues(out dx, out dy, out dz);
             #endregion
@@ -780,7 +779,7 @@ namespace Obdanix.MetaPiping.Pages
             double lX = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
             double lY = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
             double lZ = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
-            double lThickness = Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
+            double lThickness = Thickness.Text == "" ? m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, 3) : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
 
             double lXDirX, lXDirY, lXDirZ;
             m_LocalXPage.GetValues(out lXDirX, out lXDirY, out lXDirZ);
