@@ -160,6 +160,7 @@ namespace Obdanix.MetaPiping.Revision
             for (int index = 0; index < m_Model.PipingCodes.Count; index++)
             {
                 var pipingCode = m_Model.PipingCodes[index];
+                calculationCodeName = calculationCodeEditionName = "";
                 currentCalculationCode = PipingCode.Defs.Find(x => x.Name == pipingCode.Name);
                 if (currentCalculationCode != null)
                 {
