@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Revision
                 // headers match the converted values below.
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(548) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(552), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(556) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(560), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(604) + m_Model.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(608), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(604) + m_Model.Units.GetUnitLabel(UNIT.LinearMass) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(608), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(612) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(616), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(568), ProccesorPolicyListener.HiddenString(568), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(576), ProccesorPolicyListener.HiddenString(576), 60, FontWeights.Regular, "");
@@ -123,7 +123,7 @@ namespace Obdanix.MetaPiping.Revision
                         Name = s.Name,
                         Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Diameter), m_Counter),
                         Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Thickness), m_Counter),
-                        LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), m_Counter),
+                        LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LinearMass, s.LinearMass), m_Counter),
                         InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.InsideDiameter), m_Counter),
                         OperatingDensity = pipeSection.OperatingDensity == -1 ? "" : pipeSection.OperatingDensity.ToString(),
                         TestDensity = pipeSection.TestDensity == -1 ? "" : pipeSection.TestDensity.ToString(),
