@@ -229,11 +229,10 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     // Get values from page
                     JointType jointType = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)JointCombobox.SelectedItem);
 
-                    // Text is converted to MKS and then rounded to m_Decimals, so the rounding
-                    // applies to the stored MKS value rather than the displayed one.
-                    double mismatch = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, MismatchTextbox.Text), m_Decimals);
-                    double fillet = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, FilletTextbox.Text), m_Decimals);
-                    double tMax = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, TMaxTextbox.Text), m_Decimals);
+                    // Text is converted to MKS as typed; rounding to m_Decimals is for display only.
+                    double mismatch = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, MismatchTextbox.Text);
+                    double fillet = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, FilletTextbox.Text);
+                    double tMax = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, TMaxTextbox.Text);
 
                     // Execute command
                     SetEndConditionCommand endCondition = new SetEndConditionCommand(m_SelectionController.model, jointType, mismatch, fillet, tMax, m_Nodes);
