@@ -26,7 +26,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
 
         string m_MultipleValuesText;
         List<Node> m_Nodes = new List<Node>();
-        int m_Decimals;
+        int m_Decimals = 15;
 
         #region INITIALIZATION
 
