@@ -267,15 +267,14 @@ namespace Obdanix.MetaPiping.Conception
             // run carries over. It receives every controller set through the setters, and any that
             // were never set are passed as null.
             DesignController designController = new DesignController(this.m_Application, this.m_SelectionController, this.m_CommandController, this.m_LayerController, this.m_SpecController, this.m_LeftUpFrame, folder, this.m_StudyDirectory, this.m_SolverName);
-            // Both paths are built from the same "Script" name, so the File.Exists check below
-            // also decides whether the script file itself exists. If it is missing and the host
-            // script engine path is taken, File.ReadAllText throws.
+            // A script folder with a ".venv" virtual environment runs in it; any other runs the
+            // "Script" file on the host script engine.
             string scriptPath = Path.Combine(folder, "Script");
-            string environmentPath = Path.Combine(folder, "Script");
+            string environmentPath = Path.Combine(folder, ".venv");
             object result = null;
             // The virtual environment path is the only one that sets result. The host engine path
             // reports only through designController.result, which is why both are shown below.
-            if (File.Exists(environmentPath))
+            if (Directory.Exists(environmentPath))
             {
                 PythonEnv pythonEnv = new PythonEnv(pythonDll);
                 result = pythonEnv.RunScriptInVirtualEnv(scriptPath, folder, designController, "Script", "");
