@@ -678,19 +678,20 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (plm != null && DN != null)
                 {
-                    // The unit system is passed by reference and may be set by the library lookup;
-                    // the values it returns are written to the boxes as given.
+                    // The library lookup gives the library's unit system; its values are
+                    // converted from it to the model's display units for the boxes.
                     f2 = specController.SelectComponentFlange(plm.Standard, DN, out us);
 
                     if (f2 != null)
                     {
-                        Length.Text = f2.Length.ToString();
-                        Mass.Text = f2.Mass.ToString();
+                        Units libraryUnits = new Units(us);
+                        Length.Text = selectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Length, f2.Length).ToString();
+                        Mass.Text = selectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Mass, f2.Mass).ToString();
                         // A zero thickness factor is shown as blank, so later parsing falls back
                         // to 2.0 rather than storing zero.
                         Thickness.Text = f2.ThicknessFactor != 0.0 ? f2.ThicknessFactor.ToString() : "";
-                        FDiameter.Text = f2.OutsideDiameter.ToString();
-                        FThickness.Text = f2.Thickness.ToString();
+                        FDiameter.Text = selectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Diameter, f2.OutsideDiameter).ToString();
+                        FThickness.Text = selectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Diameter, f2.Thickness).ToString();
                     }
                 }
             }
