@@ -1691,12 +1691,12 @@ namespace Obdanix.MetaStructure.GridEditor
 
 			changing = true;
 			currentTextBoxChanged = false;
-			currentCommand = null;
 			// Combo boxes and check boxes apply their changes at once, so only a text box that was
 			// current can still hold an unapplied edit.
 			if (currentElement != null && currentElement != aEdit && !(currentElement is CheckBox) && !(currentElement is ComboBox))
 			{
 				currentTextBoxChanged = true;
+				currentCommand = null;
 				var keyboardDevice = Keyboard.PrimaryDevice;
 				var presentationSource = PresentationSource.FromVisual(currentElement);
 
