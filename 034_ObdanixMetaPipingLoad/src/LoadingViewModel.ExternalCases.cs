@@ -158,15 +158,13 @@ namespace Obdanix.MetaPiping.Load
                         // Zero vectors get no label.
                         if (force.LengthSquared > 0)
                         {
-                            // The label divides by the unit multiplier again on top of the
-                            // conversion done when the grid was filled, and rounds to three
-                            // decimals.
-                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F1 * this.m_ForceScale, node.Coor.Y + i.F2 * this.m_ForceScale, node.Coor.Z + i.F3 * this.m_ForceScale, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.Force), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            // The label shows the magnitude as is, rounded to three decimals.
+                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F1 * this.m_ForceScale, node.Coor.Y + i.F2 * this.m_ForceScale, node.Coor.Z + i.F3 * this.m_ForceScale, Math.Round(force.Length, 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
 
                         if (moment.LengthSquared > 0)
                         {
-                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F4 * this.m_ForceScale, node.Coor.Y + i.F5 * this.m_ForceScale, node.Coor.Z + i.F6 * this.m_ForceScale, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.Moment), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F4 * this.m_ForceScale, node.Coor.Y + i.F5 * this.m_ForceScale, node.Coor.Z + i.F6 * this.m_ForceScale, Math.Round(moment.Length, 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
                     }
                 }
