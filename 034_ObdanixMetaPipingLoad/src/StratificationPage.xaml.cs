@@ -72,6 +72,9 @@ namespace Obdanix.MetaPiping.Load
 			GuX.Text = Gu.Text;
 			GvX.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.TemperatureGradient,aStratification.Gv,20,false) : "";
 			Alpha.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.Stress,aStratification.Alpha,20,false) : "";
+			X.Text = aStratification.V.X.ToString();
+			Y.Text = aStratification.V.Y.ToString();
+			Z.Text = aStratification.V.Z.ToString();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
