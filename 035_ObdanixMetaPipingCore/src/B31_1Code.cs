@@ -84,15 +84,6 @@ namespace Obdanix.MetaPiping.Core
                 {
                     Node N = end == 0 ? P.Node1 : P.Node2;
 
-                    if (N.IsGenerated)
-                    {
-                        // A generated node gets no joint SIF, so the body SIF governs in the
-                        // stress loop. If the body SIF is also 0, that end is flushed without
-                        // stresses.
-                        F[end] = 0;
-                        continue;
-                    }
-
                     double mi = (N.Mismatch != 0) ? N.Mismatch : 0.00079375; // 1/32" if not given
 
                     // This overwrites th and D0 for the rest of this element only, because they
@@ -107,6 +98,15 @@ namespace Obdanix.MetaPiping.Core
 
                         C[1] = Math.PI * (Math.Pow(D0, 4.0) - Math.Pow(Di, 4.0)) / (32.0 * D0);
                         D[1] = model.SimplePressureStress ? (D0 / th) / 4.0 : Di * Di / (D0 * D0 - Di * Di);
+                    }
+
+                    if (N.IsGenerated)
+                    {
+                        // A generated node gets no joint SIF, so the body SIF governs in the
+                        // stress loop. If the body SIF is also 0, that end is flushed without
+                        // stresses.
+                        F[end] = 0;
+                        continue;
                     }
 
                     switch (N.JointType)

@@ -153,6 +153,33 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void B31_1ReducerEndAtAGeneratedNodeTakesTheSecondSection()
+        {
+            // 0.2 x 0.01 down to 0.1 x 0.008 at a generated node: the body SIF (2.0) governs that
+            // end, over the small end's modulus.
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("20") { Coor = new Point3D(0.2, 0, 0), IsGenerated = true };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RegularMaterial steel = new RegularMaterial(-1) { Name = "A106B", Type = MaterialType.CarbonSteel };
+            model.Materials.Add(steel);
+            Reducer reducer = new Reducer { Node1 = n1, Node2 = n2, DL = new Vector3D(0.2, 0, 0), XDir = new Vector3D(0, 1, 0), Material = steel,
+                Section = new PipeSection(-1, "8in", 0.2, 0.01), Section2 = new PipeSection(-1, "4in", 0.1, 0.008) };
+            ModelHelper.AddElementToModel(model, reducer);
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
+            model.ReindexNodesAndElements();
+            PipingCode code = PipingCode.GetPipingCode('0', 16, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+
+            double z2 = Math.PI * (Math.Pow(0.1, 4) - Math.Pow(0.084, 4)) / (32 * 0.1);
+            Assert.Equal(2.0 * 1000 / z2, code.CalculateThermalStress(reducer, 1, null, new double[] { 0, 0, 0, 1000, 0, 0 }), 3);
+        }
+
+        [Fact]
         public void EquationsThatNeedACombinationOrASingleCaseRefuseTheOther()
         {
             double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
