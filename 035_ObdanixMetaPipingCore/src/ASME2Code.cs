@@ -92,14 +92,6 @@ namespace Obdanix.MetaPiping.Core
         #region ENDS
         for(int end = 0; end < 2; end++) {
           Node node = end == 0 ? pp.Node1 : pp.Node2;
-          // Generated nodes get all-zero SIFs, and CalculateStresses treats a zero SIF as "no
-          // check" for that end.
-          if(node.IsGenerated) {
-            for(int k = 0; k < size; k++) {
-              sif[end, k] = 0;
-            }
-            continue;
-          }
           // For a reducer, end 2 uses Section2. t, Do and di are left at the end 2 values when the
           // body section below runs, so bend formulas must not depend on them for reducers.
           if(end == 1) {
@@ -112,6 +104,14 @@ namespace Obdanix.MetaPiping.Core
               s[1] = model.SimplePressureStress ? Do / t / 4 : di * di / (Do * Do - di * di);
               rho = DotCorrection(Do, t, pp.Material, oCond);
             }
+          }
+          // Generated nodes get all-zero SIFs, and CalculateStresses treats a zero SIF as "no
+          // check" for that end.
+          if(node.IsGenerated) {
+            for(int k = 0; k < size; k++) {
+              sif[end, k] = 0;
+            }
+            continue;
           }
           switch(node.JointType) {
             case JointType.FullFilletWeld:

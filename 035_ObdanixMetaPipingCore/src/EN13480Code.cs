@@ -130,14 +130,6 @@ namespace Obdanix.MetaPiping.Core
                 for (int end = 0; end < 2; end++)
                 {
                     Node node = end == 0 ? item.Node1 : item.Node2;
-                    // Generated nodes get a zero SIF. That zero later suppresses the end check, so
-                    // only the body value can govern.
-                    if (node.IsGenerated)
-                    {
-                        SifStore[end, 0] = 0;
-                        SifStore[end, 1] = 0;
-                        continue;
-                    }
                     // A node without an entered mismatch uses this default in the as-welded and
                     // tapered joint formulas.
                     double mismatch = node.Mismatch != 0 ? node.Mismatch : 0.00079375;
@@ -164,6 +156,14 @@ namespace Obdanix.MetaPiping.Core
                         }
                     }
 
+                    // Generated nodes get a zero SIF. That zero later suppresses the end check, so
+                    // only the body value can govern.
+                    if (node.IsGenerated)
+                    {
+                        SifStore[end, 0] = 0;
+                        SifStore[end, 1] = 0;
+                        continue;
+                    }
                     switch (node.JointType)
                     {
                         case JointType.None:

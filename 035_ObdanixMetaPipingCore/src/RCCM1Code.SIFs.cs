@@ -97,17 +97,6 @@ namespace Obdanix.MetaPiping.Core
                 for (int v = 0; v < 2; v++)
                 {
                     Node node = v == 0 ? pipe.Node1 : pipe.Node2;
-                    // A generated node has no real joint, so all factors at that end are zeroed.
-                    // The bend and pipe merges below also skip such ends.
-                    if (node.IsGenerated)
-                    {
-                        for (int n = 0; n < count; n++)
-                        {
-                            b[v, n] = 0.0;
-                        }
-                        continue;
-                    }
-
                     // A mismatch of zero means none was entered, so a fixed default is used in its
                     // place.
                     double mismatch = node.Mismatch != 0.0 ? node.Mismatch : 0.00079375;
@@ -127,6 +116,17 @@ namespace Obdanix.MetaPiping.Core
                             dotCorrection = DotCorrection(diameter, thickness, pipe.Material, designCondition);
                             ovalityCorrection = OvalityCorrection(endReducer.Section2, pipe.Material, designCondition, roomTemperature);
                         }
+                    }
+
+                    // A generated node has no real joint, so all factors at that end are zeroed.
+                    // The bend and pipe merges below also skip such ends.
+                    if (node.IsGenerated)
+                    {
+                        for (int n = 0; n < count; n++)
+                        {
+                            b[v, n] = 0.0;
+                        }
+                        continue;
                     }
 
                     JointType jointType = node.JointType;

@@ -95,14 +95,6 @@ namespace Obdanix.MetaPiping.Core
                 {
                     // Per-end joint factor, written into sif[0] or sif[1].
                     var node = end == 0 ? piping.Node1 : piping.Node2;
-                    // Generated nodes get a zero end SIF. The continue also skips the reducer
-                    // Section2 update, so end 1 then keeps first-section modulus and pressure
-                    // factor.
-                    if (node.IsGenerated)
-                    {
-                        sif[end] = 0;
-                        continue;
-                    }
                     // A zero mismatch on the node is replaced by a fixed default, so a
                     // mismatch-dependent SIF never sees zero.
                     mismatch = node.Mismatch != 0 ? node.Mismatch : 0.0023812499999999997;
@@ -120,6 +112,12 @@ namespace Obdanix.MetaPiping.Core
                             modulus[1] = Math.PI * Math.Pow(outside - thickness, 2) * thickness / 4;
                             pressureFactor[1] = model.SimplePressureStress ? outside / thickness / 4 : inside * inside / (outside * outside - inside * inside);
                         }
+                    }
+                    // Generated nodes get a zero end SIF.
+                    if (node.IsGenerated)
+                    {
+                        sif[end] = 0;
+                        continue;
                     }
                     // A joint type not listed leaves sif[end] at its value from the previous
                     // piping element, because the array is reused across the loop.
