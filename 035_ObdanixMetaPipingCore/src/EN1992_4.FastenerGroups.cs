@@ -348,15 +348,14 @@ namespace Obdanix.MetaPiping.Core
                     if (useFactor[i] <= ConstantFactor) continue;
                 }
                 Point p = _anchorPlate.Positions[i];
-                // Only earlier fasteners are scanned, so the test relies on p.X - q.X and p.Y -
-                // q.Y alone; a negative difference always passes, and the result depends on the
-                // order of Positions.
+                // Only earlier fasteners are scanned; the distance on each axis is taken either
+                // way, so the result does not depend on the order of Positions.
                 for (j = i - 1; j >= 0; j--)
                 {
                     if (set[j] == 0) continue;
 
                     Point q = _anchorPlate.Positions[j];
-                    if (p.X - q.X > ds || p.Y - q.Y > ds) continue;
+                    if (Math.Abs(p.X - q.X) > ds || Math.Abs(p.Y - q.Y) > ds) continue;
 
 
                     if (set[i] == 0)

@@ -372,6 +372,25 @@ namespace MetaPiping.Tests
             Assert.All(calculator.Torsionys, t => Assert.Equal(double.MaxValue, t));
         }
 
+        [Fact]
+        public void En1992PryOutGroupsOnlyFastenersWithin2CcrOnBothAxes()
+        {
+            // Two columns 0.4 apart (over 2 ccr = 0.3), rows 0.1 apart; the left column's cone
+            // is cut by the plate edge (0.08 m² against 0.12 m²), so it governs alone.
+            AnchorPlate plate = new AnchorPlate { IsRegular = true, n1 = 2, n2 = 2, s1 = 0.4, s2 = 0.1, bp = 0.5, hp = 0.2, p1r = 1, p2b = 1, p2t = 1,
+                Fastener = new Fastener("M12") { Hef = 0.1, Ccrn = 0.15, K1Cr = 7.7, K8 = 2, NormalYmc = 1.5 },
+                Concrete = new Concrete { Class = ConcreteClass.C25, IsCracked = true, Thickness = 0.5 } };
+            plate.GeneratePositions();
+            AnchorForceCalculator calculator = Shear(plate, 4000, 0, 0);
+            calculator.SetTensionResults(0, 0, 0, new double[4], default, default);
+
+            new EN1992_4('E', 1).CalculateStresses(plate, new Model(), calculator, false, false, 4000, 0, 0, 0, 0, 0, 0, 0, 0, out double[] stresses);
+
+            // k1·√25·100^1.5 = 38500 N over AcN0 = 4·0.15², edge factor 0.7 + 0.3·0.05/0.15 = 0.8.
+            double design = 2 * 38500 * 0.08 / 0.09 * 0.8 / 1.5;
+            Assert.Equal(2000 / design, stresses[9], 9);
+        }
+
         private sealed class DoubleComparer : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;
