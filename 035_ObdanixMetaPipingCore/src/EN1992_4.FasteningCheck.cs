@@ -268,8 +268,8 @@ namespace Obdanix.MetaPiping.Core
                 double minEdge = Math.Min(Math.Min(_edgeDistanceLeft, _edgeDistanceRight), Math.Min(_edgeDistanceBottom, _edgeDistanceTop));
                 // The factor for a compression zone under the plate is 1 near an edge, when the
                 // compression/tension ratio is below 0.8, or when the lever arm is at least 1.5
-                // times the embedment. Otherwise it is 2 - z/(1.5·hef), capped at 1.
-                result.psiMN = minEdge < 1.5 * _hef || result.compression / result.tension < 0.8 || result.zN / _hef >= 1.5 ? 1 : Math.Min(2 - result.zN / (1.5 * _hef), 1);
+                // times the embedment. Otherwise it is 2 - z/(1.5·hef), at least 1.
+                result.psiMN = minEdge < 1.5 * _hef || result.compression / result.tension < 0.8 || result.zN / _hef >= 1.5 ? 1 : Math.Max(2 - result.zN / (1.5 * _hef), 1);
             }
 
             var groups = GroupFasteners(result.ccrN, result.tensions);
