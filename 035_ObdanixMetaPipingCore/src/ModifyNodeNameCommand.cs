@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Core
             // tracking.
             if (m_NewName != m_OldName)
             {
-                ModelHelper.NodeNameChanged(conceptionModel, m_NewName, m_OldName);
+                ModelHelper.NodeNameChanged(conceptionModel, m_OldName, m_NewName);
             }
         }
 
@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 // Arguments are reversed compared with Redo: the new name is now the one being
                 // replaced.
-                ModelHelper.NodeNameChanged(conceptionModel, m_OldName, m_NewName);
+                ModelHelper.NodeNameChanged(conceptionModel, m_NewName, m_OldName);
             }
         }
     }

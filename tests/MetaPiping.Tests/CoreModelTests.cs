@@ -185,6 +185,19 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void RenamedNodeKeepsLaterNewNamesAboveIt()
+        {
+            Model model = TwoNodeModel();
+            model.Nodes[1].Name = "25";
+            CommandController commands = StartCommands(model);
+            // Names on a grid of 10: "25" is off the grid, so the counter stands at 20.
+            ModelHelper.InitializeNodeIndex(model, 10, 10);
+
+            commands.AddCommand(new ModifyNodeNameCommand(model, model.Nodes[1], "90"));
+            Assert.Equal("100", ModelHelper.CreateNodeName());
+        }
+
+        [Fact]
         public void ElementEditsSwapContentsBothWays()
         {
             Model model = TwoNodeModel();
