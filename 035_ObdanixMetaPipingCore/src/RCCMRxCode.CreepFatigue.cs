@@ -372,9 +372,9 @@ namespace Obdanix.MetaPiping.Core
         {
             var result = true;
 
-            // When every static case has ThermalExpansion set, creep is treated as negligible
+            // When no static case has ThermalExpansion set, creep is treated as negligible
             // without looking at any material.
-            if (model.StaticCases.All(item => item.ThermalExpansion))
+            if (model.StaticCases.All(item => !item.ThermalExpansion))
                 return true; // default behavior
 
             var criticalMaterials = new HashSet<RCCMRxMaterial>();

@@ -274,6 +274,23 @@ namespace MetaPiping.Tests
             Assert.All(creep.Take(12), v => Assert.Equal(0, v));
         }
 
+        [Fact]
+        public void CreepIsCheckedWhenEveryCaseHasThermalExpansion()
+        {
+            // One RCC-MRx pipe at 500 C for 1e6 h in its only case, a thermal one: far past the
+            // allowed creep duration, so creep is not negligible.
+            Model model = OnePipe();
+            model.Elements[0].Material = new RCCMRxMaterial(-1) { Name = "Rx", Type = MaterialType.RCCMRx, Spec = "" };
+            model.StaticCases.Add(new StaticCase(-1, 1, "Operating", '2') { Level = 'A', Duration = 1e6, ThermalExpansion = true,
+                OperatingConditions = new Dictionary<Element, OperatingCondition>(), DefaultOperatingCondition = new OperatingCondition(-1, 500, 5e6) });
+
+            RCCMRxCode code = (RCCMRxCode)PipingCode.GetPipingCode('R', 2018, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+
+            Assert.False(code.NegligibleCreep);
+        }
+
         // One 2 m I-beam (A = 5.38e-3 m2) along X, yield and tensile strength 235 MPa.
         private static Model OneBeam(bool withStrength)
         {
