@@ -93,9 +93,8 @@ namespace Obdanix.MetaPiping.Core {
 			Damping = aProperties.TryGetValue("Damping", out vVal) ? (double)vVal : 0;
 			Duration = aProperties.TryGetValue("Duration", out vVal) ? (double)vVal : 0;
 			Shift = aProperties.TryGetValue("Shift", out vVal) ? (double)vVal : 0;
-			// Clears the existing list in place, so RLevels must already be non-null. Any list
-			// shared through ShallowCopy is cleared as well.
-			RLevels.Clear();
+			// A new list, so a list shared through ShallowClone or ShallowCopy is left alone.
+			RLevels = new List<RLevel>();
 			var vLevels = (List<object>)aProperties["Levels"];
 			foreach (object vJsonLevel in vLevels) {
 				RLevel vSRLevel = new RLevel();

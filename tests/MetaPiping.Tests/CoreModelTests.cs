@@ -320,6 +320,20 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void SpectrumLoadedIntoAShallowCloneLeavesTheSourceLevels()
+        {
+            Model model = new Model();
+            RSpectrum source = new RSpectrum(-1) { Name = "S1" };
+            source.RLevels.Add(new RLevel { Name = "Floor 1" });
+            RSpectrum clone = (RSpectrum)source.ShallowClone();
+
+            clone.SetProperties(new RSpectrum(-1) { Name = "S2" }.GetProperties(model), model, Model.Version);
+
+            Assert.Empty(clone.RLevels);
+            Assert.Equal("Floor 1", Assert.Single(source.RLevels).Name);
+        }
+
+        [Fact]
         public void UnknownCommandNameIsRefused()
         {
             Assert.ThrowsAny<Exception>(() => CommandFactory.Instance.Create("NoSuchCommand"));
