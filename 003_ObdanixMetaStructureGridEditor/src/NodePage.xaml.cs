@@ -208,13 +208,13 @@ namespace Obdanix.MetaStructure.GridEditor
                         if (lumpedMass != null)
                         {
                             // The comparison is on the formatted display string, so a mass that
-                            // shows the same text as before counts as unchanged and takes the add
-                            // branch instead of the modify branch.
+                            // shows the same text as before counts as unchanged and adds no
+                            // command.
                             if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) != value)
+                            {
                                 currentCommand = new ModifyLumpedMassCommand(gridViewModel.model, lumpedMass, dval);
-                            else
-                                currentCommand = new AddLumpedMassCommand(gridViewModel.model, node, dval);
-                            gridViewModel.commandController.AddCommand(currentCommand);
+                                gridViewModel.commandController.AddCommand(currentCommand);
+                            }
                         }
                         else
                         {
@@ -867,9 +867,7 @@ namespace Obdanix.MetaStructure.GridEditor
                             {
                                 if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) != textBox.Text)
                                     currentCommand = new ModifyLumpedMassCommand(gridViewModel.model, lumpedMass, value);
-                                else
-                                    currentCommand = new AddLumpedMassCommand(gridViewModel.model, node, value);
-                                if (!currentTextBoxChanged)
+                                if (currentCommand != null && !currentTextBoxChanged)
                                 {
                                     gridViewModel.commandController.AddCommand(currentCommand);
                                     focusTimer.Stop();
