@@ -572,7 +572,6 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 vertical.Z = 1.0;
             }
 
-            groups.Clear();
             foreach (SoilSpring soil in _soilSprings)
             {
                 Vector3D axis = soil.Axis;
