@@ -275,7 +275,7 @@ namespace Obdanix.Aster.Core
                         // The modulus depends on the cold-modulus flag and the case duration, and
                         // it is shared by the pressure, cold spring and stratification terms.
                         double modulus = GetYoungModulus(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
-                        double elongation = GetPressureStrainFactor(pipe, oc.Pressure, modulus);
+                        double elongation = GetPressureStrainFactor(pipe, oc == null ? 0d : oc.Pressure, modulus);
                         // Axial force is modulus times strain times the value from GetMetalArea. It
                         // is subtracted from component 0 at both ends.
                         double force = modulus * elongation * GetMetalArea(pipe);

@@ -452,7 +452,7 @@ namespace Obdanix.Aster.Core
                         var pressureRatio = GetYoungModulus(pipe, op, loadCase.ColdModulus, loadCase.Duration);
                         // The pressure elongation is added to the thermal term in the same slot,
                         // so the two reach the solver as one combined value.
-                        deltaT += GetPressureStrainFactor(pipe, op.Pressure, pressureRatio);
+                        deltaT += GetPressureStrainFactor(pipe, op == null ? 0d : op.Pressure, pressureRatio);
                     }
 
                     if (deltaT == 0)
