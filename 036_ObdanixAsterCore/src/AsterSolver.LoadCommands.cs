@@ -115,7 +115,7 @@ namespace Obdanix.Aster.Core
                 {
                     var vector = element.Node2.Coor - element.Node1.Coor;
                     var op = staticCase.GetOperatingCondition(element);
-                    var endloadDataF = element.A * op.Pressure;
+                    var endloadDataF = element.A * (op == null ? 0d : op.Pressure);
                     var dl = element.DL;
                     var endloadDataFxyz = vector * (endloadDataF / dl.Length);
 
