@@ -240,7 +240,7 @@ namespace Obdanix.Reporting
                 // Result tables work through a deferred placeholder. Each StaticContent call emits
                 // the placeholder set before it, and each new table is only stored in
                 // aPlaceHolder. A table built here is written out at the next StaticContent call,
-                // so the order of yield-then-assign must be kept.
+                // or after the last section, so the order of yield-then-assign must be kept.
                 foreach (var caseResult in aSection.ResultCases)
                 {
                     // The parameter is read once per result case.
@@ -743,6 +743,9 @@ namespace Obdanix.Reporting
 
                 #endregion Results
             }
+
+            // The last table built is still held in aPlaceHolder; it is written out here.
+            yield return StaticContent(aBlock, aPlaceHolder);
         }
     }
 }
