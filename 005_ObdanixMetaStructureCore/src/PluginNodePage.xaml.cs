@@ -218,7 +218,7 @@ namespace Obdanix.MetaStructure.Core
 
 			// This runs for both valid and invalid selections. After a reset the radius shown is
 			// 0.
-			RayTextBlock.Text = String.Format("TRANS_STRUCTNODE_RAY", m_PipeRadius) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+			RayTextBlock.Text = String.Format(_Application.GetTranslated("TRANS_STRUCTNODE_RAY") + " {0} ", m_PipeRadius) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
 			_DrawController.InvalidateScene(false);
 		}
