@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (s.Substring(0, 4) == DatabaseValue.HiddenString(16));
+            while (s.Length > 3 && s.Substring(0, 4) == DatabaseValue.HiddenString(16));
 
             referenceEnd = lineIndex - 1;
             componentBegin = lineIndex;
