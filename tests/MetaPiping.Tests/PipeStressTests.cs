@@ -39,5 +39,28 @@ namespace MetaPiping.Tests
             Assert.DoesNotContain(0, codes.GetSupportedPipingCodeEditions('0'));
             Assert.Null(codes.GetSupportedPipingCodeEditions('Z'));
         }
+
+        // A stress file (1200-byte records) whose case table lists case 5, unknown to the model,
+        // before case 1; one result record per case follows, its stress ratio 0.25 and 0.5.
+        [Fact]
+        public void StressFileReadsEachCaseFromItsOwnResultBlockPastAnUnknownCase()
+        {
+            Model model = new Model { CalculationCode = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe) };
+            model.StaticCases.Add(new StaticCase(-1, 1, "Weight", '2'));
+            byte[] file = new byte[203 * 1200];
+            BitConverter.GetBytes(1).CopyTo(file, 368);
+            BitConverter.GetBytes(5).CopyTo(file, 1200);
+            BitConverter.GetBytes(1).CopyTo(file, 1200 + 160);
+            BitConverter.GetBytes(0.25).CopyTo(file, 201 * 1200 + 408);
+            BitConverter.GetBytes(0.5).CopyTo(file, 202 * 1200 + 408);
+            string path = Path.Combine(folder, "study.spp");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(path, file);
+
+            double[] stresses = new double[2];
+            using (var reader = new Obdanix.PipeStress.Core.SPPReader(model, path))
+                reader.GetStresses(1, 0, ref stresses);
+            Assert.Equal(0.5, stresses[0]);
+        }
     }
 }

@@ -15,6 +15,7 @@ namespace Obdanix.PipeStress.Core
 		private Obdanix.MetaPiping.Core.Model m_Model;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private List<Obdanix.MetaPiping.Core.LoadCase> m_LoadCases;
+		private List<int> m_CaseResultBlocks;
 		private string m_FileName;
 		private DirectBinaryReader m_Reader;
 		private int m_FirstResultRecord;
@@ -62,6 +63,7 @@ namespace Obdanix.PipeStress.Core
             AModel = aModel;
             m_FileName = aFileName;
             LoadCases = new List<LoadCase>();
+            m_CaseResultBlocks = new List<int>();
             m_PipingCode = aModel.CalculationCode as PipingCode;
             m_ScaleFactor2 = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Stress);
             ParseSPP();
@@ -92,7 +94,8 @@ namespace Obdanix.PipeStress.Core
             m_Reader.NextRecord();
             // The case table is always 200 records of 5 slots each. A slot with case number 0 is
             // empty. A number the model does not define is skipped, so LoadCases can be shorter
-            // than the count of used slots.
+            // than the count of used slots; each kept case remembers its used-slot position.
+            int usedSlots = 0;
             for (int block = 0; block < 200; block++)
             {
                 for (int slot = 0; slot < 5; slot++)
@@ -115,7 +118,9 @@ namespace Obdanix.PipeStress.Core
                         if (loadCase != null)
                         {
                             LoadCases.Add(loadCase);
+                            m_CaseResultBlocks.Add(usedSlots);
                         }
+                        usedSlots++;
                     }
                 }
                 m_Reader.NextRecord();
@@ -189,10 +194,10 @@ namespace Obdanix.PipeStress.Core
             }
             double[] converted = new double[nbStresses];
             // Results for each load case take a fixed run of m_RecordsPerLoadCase records,
-            // starting right after the preamble, in the order the cases were added to LoadCases.
-            // So caseIndex must be the index in that list, not the case number. Example: first
-            // result record 300, 40 records per case, index 2 gives record 380.
-            m_Reader.GoToRecord(m_FirstResultRecord + m_RecordsPerLoadCase * caseIndex);
+            // starting right after the preamble, in the order of the used slots of the case table,
+            // skipped cases included. So the block is the case's used-slot position, not the case
+            // number. Example: first result record 300, 40 records per case, block 2 gives record 380.
+            m_Reader.GoToRecord(m_FirstResultRecord + m_RecordsPerLoadCase * m_CaseResultBlocks[caseIndex]);
             int stressIndex = 0;
             for (int record = 0; record < m_RecordsPerLoadCase; record++)
             {
