@@ -251,13 +251,14 @@ namespace Obdanix.Treeview
             }
             else
             {
-                // For nested items the lookup still scans top-level Items by ItemName; a
-                // non-ExtendedTreeviewItem in Items makes the cast throw.
-                for (int i = 0; i < Items.Count; i++)
+                // For nested items the lookup scans the parent's Items by ItemName; a
+                // non-ExtendedTreeviewItem in them makes the cast throw.
+                ItemCollection siblings = ((ExtendedTreeviewItem)sender.Parent).Items;
+                for (int i = 0; i < siblings.Count; i++)
                 {
-                    ExtendedTreeviewItem item = ((ExtendedTreeviewItem)(Items[i]));
+                    ExtendedTreeviewItem item = ((ExtendedTreeviewItem)(siblings[i]));
                     if (item.ItemName == sender.ItemName)
-                        return i + 1 < Items.Count ? (ExtendedTreeviewItem)Items[i + 1] : sender;
+                        return i + 1 < siblings.Count ? (ExtendedTreeviewItem)siblings[i + 1] : sender;
                 }
                 return sender;
             }
@@ -285,11 +286,12 @@ namespace Obdanix.Treeview
             }
             else
             {
-                for (int i = 0; i < Items.Count; i++)
+                ItemCollection siblings = ((ExtendedTreeviewItem)sender.Parent).Items;
+                for (int i = 0; i < siblings.Count; i++)
                 {
-                    ExtendedTreeviewItem item = ((ExtendedTreeviewItem)(Items[i]));
+                    ExtendedTreeviewItem item = ((ExtendedTreeviewItem)(siblings[i]));
                     if (item.ItemName == sender.ItemName)
-                        return i > 0 ? (ExtendedTreeviewItem)Items[i - 1] : sender;
+                        return i > 0 ? (ExtendedTreeviewItem)siblings[i - 1] : sender;
                 }
                 return sender;
             }
