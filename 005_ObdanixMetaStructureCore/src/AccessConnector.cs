@@ -101,8 +101,8 @@ namespace Obdanix.MetaStructure.Core
             // output pipe cannot block the child while this thread waits. A value that is not
             // valid base64 throws FormatException here, and no process exit code is checked.
             byte[] toDecodeByte = Convert.FromBase64String(lExcelProcess.StandardOutput.ReadToEnd());
-            // Splitting on a comma gives one entry per field, so a value that itself contains a
-            // comma becomes two entries. Empty output decodes to an empty string, which yields a
+            // Splitting on a comma gives one entry per row; the converter writes a value's own
+            // comma as a point. Empty output decodes to an empty string, which yields a
             // list with one empty entry, not an empty list.
             List<string> vValue1 = Encoding.Unicode.GetString(toDecodeByte).Split(new char[] { ',' }).ToList();
             lExcelProcess.WaitForExit();

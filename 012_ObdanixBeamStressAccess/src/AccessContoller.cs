@@ -53,9 +53,9 @@ namespace Obdanix.BeamStress.Access
                     using (var dataReader = command.ExecuteReader())
                         while (dataReader.Read())
                         {
-                            // Values are joined with ";" but not escaped, so a text field that
-                            // itself contains ";" or "," shifts the columns seen by the reader of
-                            // the output.
+                            // Values are joined with ";" and rows with ",", which the reader of
+                            // the output splits on as they are; so a text field's own "," is
+                            // written as "." (as numbers are) and its ";" as a space.
                             string values = "";
                             bool firstValue = true;
                             foreach (string field in aFields)
@@ -67,7 +67,7 @@ namespace Obdanix.BeamStress.Access
                                 // Indexing by name throws if the column is absent, which discards
                                 // every row read so far; DBNull converts to an empty string, so a
                                 // null field stays as an empty slot between separators.
-                                values += dataReader[field].ToString();
+                                values += dataReader[field].ToString().Replace(',', '.').Replace(';', ' ');
                             }
                             
                             ret.Add(values);

@@ -71,6 +71,26 @@ namespace MetaPiping.Tests
             Assert.Contains(orderColumn + "A", rows[0].Split(';'));
         }
 
+        // A name holding the row and field separators keeps every row and field in its place.
+        [Fact]
+        public void KeepsRowsAndFieldsOfANameWithSeparators()
+        {
+            var catalogue = MakeCatalogue();
+            using (var connection = new SqliteConnection("Data Source=" + catalogue))
+            {
+                connection.Open();
+                var update = connection.CreateCommand();
+                update.CommandText = "UPDATE MATERIAU SET MATERIAU = 'Acier; S235,2' WHERE MATERIAU = 'MATERIAUA'";
+                update.ExecuteNonQuery();
+            }
+            SqliteConnection.ClearAllPools();
+
+            var rows = Encoding.Unicode.GetString(Convert.FromBase64String(Run(catalogue, "Materials"))).Split(',');
+            Assert.Equal(2, rows.Length);
+            Assert.Equal(new[] { "Acier  S235.2", "YOUNGA" }, rows[0].Split(';').Take(2));
+            Assert.Equal(AccessContoller.GetMaterialTableFields().Count, rows[0].Split(';').Length);
+        }
+
         [Fact]
         public void PrintsAnEmptyLineOnAWrongCall()
         {
