@@ -114,17 +114,6 @@ namespace Obdanix.MetaPiping.Core
                 for (int z = 0; z < 2; z++)
                 {
                     Node node = z == 0 ? piping.Node1 : piping.Node2;
-                    // Generated nodes carry no SIFs, so every factor at that end is zeroed and no
-                    // joint logic runs for it.
-                    if (node.IsGenerated)
-                    {
-                        for (int i = 0; i < n; i++)
-                        {
-                            SRF[z, i] = 0d;
-                        }
-                        continue;
-                    }
-
                     // A zero mismatch is treated as unset and replaced by the fixed default, so an
                     // explicit zero mismatch can never be entered.
                     double mismatch = node.Mismatch != 0d ? node.Mismatch : 0.00079375;
@@ -151,6 +140,17 @@ namespace Obdanix.MetaPiping.Core
                             SRF[z, 10] = defaultSIF;
                             SRF[z, 11] = defaultSIF;
                         }
+                    }
+
+                    // Generated nodes carry no SIFs, so every factor at that end is zeroed and no
+                    // joint logic runs for it.
+                    if (node.IsGenerated)
+                    {
+                        for (int i = 0; i < n; i++)
+                        {
+                            SRF[z, i] = 0d;
+                        }
+                        continue;
                     }
 
                     JointType jointType = node.JointType;
