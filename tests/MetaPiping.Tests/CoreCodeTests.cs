@@ -129,23 +129,10 @@ namespace MetaPiping.Tests
         {
             // Node1 sits on the small end (t = 8 mm) with a 1.6 mm mismatch, 20 % of its own wall,
             // so the as-welded body K2 is 2.5 - 1.5 L/sqrt(Dt): 2.5 with no transition length.
-            Model model = new Model();
-            model.Layers.Add(new Layer());
             Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0), JointType = JointType.ButtWeldAsWelded, Mismatch = 0.0016 };
             Node n2 = new Node("20") { Coor = new Point3D(0.2, 0, 0) };
-            model.Nodes.Add(n1);
-            model.Nodes.Add(n2);
             RCCMRxMaterial rx = new RCCMRxMaterial(-1) { Name = "Rx", Type = MaterialType.RCCMRx };
-            model.Materials.Add(rx);
-            Reducer reducer = new Reducer { Node1 = n1, Node2 = n2, DL = new Vector3D(0.2, 0, 0), XDir = new Vector3D(0, 1, 0), Material = rx,
-                Section = new PipeSection(-1, "4in", 0.1, 0.008), Section2 = new PipeSection(-1, "8in", 0.2, 0.02) };
-            ModelHelper.AddElementToModel(model, reducer);
-            model.DefaultRoomTemperature = 20;
-            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
-            model.ReindexNodesAndElements();
-            PipingCode code = PipingCode.GetPipingCode('R', 2016, false, TeeModeling.Pipe);
-            model.CalculationCode = code;
-            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+            PipingCode code = CalculatedReducer(n1, n2, rx, new PipeSection(-1, "4in", 0.1, 0.008), new PipeSection(-1, "8in", 0.2, 0.02), 'R', 2016, out Reducer reducer);
 
             double[] sif = new double[code.SIFList.Count];
             code.GetSIFs(reducer, 2, null, ref sif);
@@ -157,23 +144,10 @@ namespace MetaPiping.Tests
         {
             // 0.2 x 0.01 down to 0.1 x 0.008 at a generated node: the body SIF (2.0) governs that
             // end, over the small end's modulus.
-            Model model = new Model();
-            model.Layers.Add(new Layer());
             Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0) };
             Node n2 = new Node("20") { Coor = new Point3D(0.2, 0, 0), IsGenerated = true };
-            model.Nodes.Add(n1);
-            model.Nodes.Add(n2);
             RegularMaterial steel = new RegularMaterial(-1) { Name = "A106B", Type = MaterialType.CarbonSteel };
-            model.Materials.Add(steel);
-            Reducer reducer = new Reducer { Node1 = n1, Node2 = n2, DL = new Vector3D(0.2, 0, 0), XDir = new Vector3D(0, 1, 0), Material = steel,
-                Section = new PipeSection(-1, "8in", 0.2, 0.01), Section2 = new PipeSection(-1, "4in", 0.1, 0.008) };
-            ModelHelper.AddElementToModel(model, reducer);
-            model.DefaultRoomTemperature = 20;
-            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
-            model.ReindexNodesAndElements();
-            PipingCode code = PipingCode.GetPipingCode('0', 16, false, TeeModeling.Pipe);
-            model.CalculationCode = code;
-            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+            PipingCode code = CalculatedReducer(n1, n2, steel, new PipeSection(-1, "8in", 0.2, 0.01), new PipeSection(-1, "4in", 0.1, 0.008), '0', 16, out Reducer reducer);
 
             double z2 = Math.PI * (Math.Pow(0.1, 4) - Math.Pow(0.084, 4)) / (32 * 0.1);
             Assert.Equal(2.0 * 1000 / z2, code.CalculateThermalStress(reducer, 1, null, new double[] { 0, 0, 0, 1000, 0, 0 }), 3);
@@ -289,6 +263,25 @@ namespace MetaPiping.Tests
             code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
 
             Assert.False(code.NegligibleCreep);
+        }
+
+        // A 0.2 m reducer along X from n1 to n2, made ready for calculation under the given code.
+        private PipingCode CalculatedReducer(Node n1, Node n2, Obdanix.MetaPiping.Core.Material material, PipeSection section, PipeSection section2, char codeName, int edition, out Reducer reducer)
+        {
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            model.Materials.Add(material);
+            reducer = new Reducer { Node1 = n1, Node2 = n2, DL = new Vector3D(0.2, 0, 0), XDir = new Vector3D(0, 1, 0), Material = material, Section = section, Section2 = section2 };
+            ModelHelper.AddElementToModel(model, reducer);
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
+            model.ReindexNodesAndElements();
+            PipingCode code = PipingCode.GetPipingCode(codeName, edition, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+            return code;
         }
 
         // One 2 m I-beam (A = 5.38e-3 m2) along X, yield and tensile strength 235 MPa.
