@@ -922,11 +922,11 @@ namespace Obdanix.MetaPiping.Pages
                     string jointType;
 
                     jointType = _EndConditionProperty.JointType;
-                    // Row values are converted back to MKS and rounded. The node values are
-                    // rounded in MKS and are not converted.
-                    _Mismatch = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.Mismatch), m_Precision);
-                    _Fillet = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.Fillet), m_Precision);
-                    _TMax = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.TMax), m_Precision);
+                    // Row values are already in display units and rounded. The node values are
+                    // converted into display units and rounded, as when the rows were built.
+                    _Mismatch = _EndConditionProperty.Mismatch;
+                    _Fillet = _EndConditionProperty.Fillet;
+                    _TMax = _EndConditionProperty.TMax;
 
                     foreach (Node _Node in _Model.Nodes)
                     {
@@ -934,9 +934,9 @@ namespace Obdanix.MetaPiping.Pages
                         continue;
 
                       if (jointType == ConnectionHelper.GetConnectionTypeString(m_Application, _Node.JointType)
-                          && _Mismatch == Math.Round(_Node.Mismatch, m_Precision)
-                          && _Fillet == Math.Round(_Node.FilletLength, m_Precision)
-                          && _TMax == Math.Round(_Node.TMax, m_Precision))
+                          && _Mismatch == Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision)
+                          && _Fillet == Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision)
+                          && _TMax == Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision))
                       {
                         m_Controller.GetSelectionController().AddNodeToSelection(_Node);
                       }
