@@ -737,8 +737,9 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            Length.Text = curSocket.Length.ToString();
-            Mass.Text = curSocket.Mass.ToString();
+            Units libraryUnits = new Units(uNITSYSTEM);
+            Length.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Length, curSocket.Length).ToString();
+            Mass.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Mass, curSocket.Mass).ToString();
             // The same 2.0 means empty rule as SelectionChanged, so loaded defaults and existing
             // sockets display alike.
             Thickness.Text = ((curSocket.ThicknessFactor == 2.0) ? "" : curSocket.ThicknessFactor.ToString());
