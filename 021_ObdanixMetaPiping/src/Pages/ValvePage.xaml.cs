@@ -997,8 +997,9 @@ namespace Obdanix.MetaPiping.Pages
             // before the fields below are filled.
             ValveList.SelectedIndex = valveValue.Type;
 
-            Length.Text = valveValue.Length.ToString();
-            Mass.Text = valveValue.Mass.ToString();
+            Units libraryUnits = new Units(lUnitType);
+            Length.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Length, valveValue.Length).ToString();
+            Mass.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, UNIT.Mass, valveValue.Mass).ToString();
             Thickness.Text = valveValue.ThicknessFactor != 0 ? valveValue.ThicknessFactor.ToString() : "";
             Fluid.IsChecked = (valveValue.FilledStem);
         }
