@@ -641,19 +641,20 @@ namespace Obdanix.MetaPiping.Pages {
                 return;
             }
             Obdanix.MetaPiping.Core.UNITSYSTEM unitSystem = default(Obdanix.MetaPiping.Core.UNITSYSTEM);
-            // The unit system is filled by reference but is not read afterwards.
+            // The library's values are converted from its unit system into the model's display units.
             Obdanix.MetaPiping.Core.BellowTypeItem bellowTypeItem = m_SpecController.SelectComponentBellow(pipingLibraryOfSpec.Standard, dn, out unitSystem);
             if (bellowTypeItem == null) {
                 return;
             }
-            Length.Text = bellowTypeItem.Length.ToString();
+            Obdanix.MetaPiping.Core.Units libraryUnits = new Obdanix.MetaPiping.Core.Units(unitSystem);
+            Length.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.Length, bellowTypeItem.Length).ToString();
             BellowType.SelectedIndex = (int)bellowTypeItem.Type - 1;
-            SA.Text = bellowTypeItem.AxialStiffness.ToString();
-            SL.Text = bellowTypeItem.LateralStiffness.ToString();
-            SB.Text = bellowTypeItem.AngularStiffness.ToString();
-            ST.Text = bellowTypeItem.TorsionalStiffness.ToString();
-            A.Text = bellowTypeItem.PressureArea.ToString();
-            Mass.Text = bellowTypeItem.DistributedMass.ToString();
+            SA.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, bellowTypeItem.AxialStiffness).ToString();
+            SL.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, bellowTypeItem.LateralStiffness).ToString();
+            SB.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.RotationStiffness, bellowTypeItem.AngularStiffness).ToString();
+            ST.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.RotationStiffness, bellowTypeItem.TorsionalStiffness).ToString();
+            A.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.Area, bellowTypeItem.PressureArea).ToString();
+            Mass.Text = m_SelectionController.model.Units.ConvertFrom(libraryUnits, Obdanix.MetaPiping.Core.UNIT.Mass, bellowTypeItem.DistributedMass).ToString();
         }
 
         private void ShowInsertOption(bool visible) {
