@@ -363,7 +363,6 @@ namespace Obdanix.MetaPiping.Load
                         MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(76), number));
                         return false;
                     }
-                    combiCase.Cases.Add(loadCase);
                     double multiplier = 1.0;
                     if (!string.IsNullOrEmpty(component.Multiplier)
                         && (!double.TryParse(component.Multiplier, out multiplier) || multiplier == 0.0))
@@ -373,6 +372,7 @@ namespace Obdanix.MetaPiping.Load
                     }
                     // Cases and Multipliers are added in step, keeping equal counts and matching
                     // indices that SetCombination relies on.
+                    combiCase.Cases.Add(loadCase);
                     combiCase.Multipliers.Add(multiplier);
                 }
 
