@@ -624,9 +624,9 @@ namespace Obdanix.MetaPiping.Load
             {
                 RLevel activeLevel = m_Spectrum.RLevels[m_CurrentLevel];
 
-                activeLevel.DX = m_Model.Units.ConvertToMKS(UNIT.Length, aDx);
-                activeLevel.DY = m_Model.Units.ConvertToMKS(UNIT.Length, aDy);
-                activeLevel.DZ = m_Model.Units.ConvertToMKS(UNIT.Length, aDz);
+                activeLevel.DX = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDx);
+                activeLevel.DY = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDy);
+                activeLevel.DZ = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDz);
 
                 foreach (SpectrumCurve curve in aSpectrumDamping.Curves)
                 {
