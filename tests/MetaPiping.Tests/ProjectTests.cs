@@ -106,6 +106,20 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void AMissingProjectFileAfterAnotherProjectIsWrittenEmpty()
+        {
+            string project = Path.Combine(_dir, "Plant");
+            ProjectViewModel studies = StudyViewModel();
+            studies.CreateNewProject(project, new Point(0, 0), "", "Line1", ObdanixModule.Piping);
+            string file = Path.Combine(_dir, "none.json");
+
+            Assert.False(studies.LoadFromFile(file));
+
+            Assert.Empty(studies.GetStudies());
+            Assert.DoesNotContain("Line1", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void WorkflowGraphIsSavedAndLoadedWithItsBricksConnectionsAndView()
         {
             string file = Path.Combine(_dir, "graphViewModel.json");

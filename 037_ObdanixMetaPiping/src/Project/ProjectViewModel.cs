@@ -51,6 +51,7 @@ namespace Obdanix.MetaPiping.Project
             }
             else
             {
+                m_ProjectModel = null;
                 SaveToFile(aFilename);
             }
             return false;
