@@ -529,7 +529,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         GetEdgeRunData(group, edgeIndex, edge, result.tensions, out int count, out double edge2, out double width, out double ecc, out double groupTension);
                         double area = width * (2 * edge + depth);
-                        result.k5 = _concrete.IsCracked ? 5.7 : 12.2;
+                        result.k5 = _concrete.IsCracked ? 8.7 : 12.2;
                         double basic = result.k5 * edge * 1000 * Math.Sqrt(_fastener.Ah * _concreteStrength);
                         double area0 = 16 * Math.Pow(edge, 2);
                         double psis = EdgeDistanceFactor(edge2, 2 * edge);
