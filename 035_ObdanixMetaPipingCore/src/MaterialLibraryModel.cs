@@ -109,8 +109,8 @@ namespace Obdanix.MetaPiping.Core
                 // Serializes this whole object, including the list of materials. The private
                 // _FileName is not written.
                 String JSonString = JsonConvert.SerializeObject(this);
-                // The old file is deleted before writing. If the write then fails, the exception
-                // is swallowed below and the file is gone.
+                // The old file is deleted before writing. If the write then fails, the error is
+                // shown below and the file is gone.
                 if (File.Exists(aFilename))
                 {
                     File.Delete(aFilename);
@@ -120,9 +120,9 @@ namespace Obdanix.MetaPiping.Core
                     File.WriteAllText(aFilename, JSonString);
                 }
             }
-            catch
+            catch (Exception e)
             {
-                // No special action required...
+                System.Windows.MessageBox.Show(e.Message);
             }
             return;
         }
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Core
         {
             // A library never loaded or saved has _FileName null, and null != "" is true, so
             // SaveToFile(null) is called. File.Exists(null) returns false and the write throws,
-            // which the empty catch swallows.
+            // whose message the catch shows.
             if (_FileName != "")
                 SaveToFile(_FileName);
             return;
