@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Core
             // Version is always written as 1, whatever was loaded or merged before.
             this.Version = 1;
 
-            // Every exception is swallowed, so a failed save gives the caller no sign. The content
+            // Every exception is shown in a message. The content
             // is serialized before the old file is deleted, but an error while writing after the
             // delete leaves no file behind.
             try
@@ -240,8 +240,9 @@ namespace Obdanix.MetaPiping.Core
                 }
                 File.WriteAllText(aFilename, contents);    
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 
