@@ -594,7 +594,7 @@ namespace Obdanix.MetaPiping.Core
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(this);
                 File.WriteAllText(aFilename, json);
             }
-            catch (Exception) { }
+            catch (Exception e) { System.Windows.MessageBox.Show(e.Message); }
         }
         
         /// <summary>
