@@ -86,15 +86,16 @@ namespace Obdanix.MetaPiping.Core
             // Every save stamps version 1, whatever version was loaded.
             Version = 1;
 
-            // Serialization and write errors are swallowed, so the caller cannot tell whether the
-            // file was written.
+            // Serialization and write errors are shown in a message, so the user knows the file
+            // was not written.
             try
             {
                 string text = JsonConvert.SerializeObject(this);
                 File.WriteAllText(aFilename, text);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         } //SaveToFile
     }
