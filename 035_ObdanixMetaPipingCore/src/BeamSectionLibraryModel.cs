@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Core
             // Every save stamps version 1, whatever value was loaded.
             int nbVersion = 1;
             Version = nbVersion;
-            // Any failure while writing is swallowed; an existing file is kept until the new
+            // Any failure while writing is shown in a message; an existing file is kept until the new
             // content is fully written.
             try
             {
@@ -104,8 +104,9 @@ namespace Obdanix.MetaPiping.Core
                     File.Move(lTempFilename, aFilename);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 

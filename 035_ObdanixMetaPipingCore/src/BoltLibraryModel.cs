@@ -119,14 +119,15 @@ namespace Obdanix.MetaPiping.Core
             // Every save stamps version 1.
             int nbVersion = 1;
             Version = nbVersion;
-            // Write errors are swallowed, so the file may be missing afterwards without notice.
+            // Write errors are shown in a message, so a file missing afterwards does not go unnoticed.
             try
             {
                 string lData = JsonConvert.SerializeObject(this);
                 File.WriteAllText(aFilename, lData);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
     }

@@ -246,14 +246,15 @@ namespace Obdanix.MetaPiping.Core
             // Every save stamps version 1, overwriting any loaded version.
             int nbVersion = 1;
             Version = nbVersion;
-            // Any write failure is swallowed; callers get no signal that nothing was saved.
+            // Any write failure is shown in a message, so the user knows that nothing was saved.
             try
             {
                 string lData = JsonConvert.SerializeObject(this);
                 File.WriteAllText(aFilename, lData);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 

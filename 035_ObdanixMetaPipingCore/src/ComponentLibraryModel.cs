@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Core
             // Saving always stamps Version as 1, whatever value was loaded.
             Version = 1;
 
-            // Every exception during serialize or write is swallowed, so the caller gets no sign
+            // Every exception during serialize or write is shown in a message, so the user knows
             // that a save failed.
             try
             {
@@ -96,8 +96,9 @@ namespace Obdanix.MetaPiping.Core
 
                 File.WriteAllText(aFilename, jsonContent);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 

@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Core
 
             var serializer = new ObdanixSerializer(aFilename);
 
-            // A failing write is caught and not reported, so the caller cannot tell that the file
+            // A failing write is caught and shown in a message, so the user knows that the file
             // was not saved.
             try
             {
@@ -87,6 +87,7 @@ namespace Obdanix.MetaPiping.Core
             }
             catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 

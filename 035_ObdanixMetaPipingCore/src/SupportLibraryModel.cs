@@ -112,8 +112,9 @@ namespace Obdanix.MetaPiping.Core
                 string lString = JsonConvert.SerializeObject(this);
                 System.IO.File.WriteAllText(aFilename, lString);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
 
