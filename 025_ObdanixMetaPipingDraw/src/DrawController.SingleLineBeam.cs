@@ -205,11 +205,10 @@ namespace Obdanix.MetaPiping.Draw {
                     DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x - arc.Radius, y, 4.0f * ScreenScale, aColor, CoordinateLabel ( x - arc.Radius, y, false ) );
                     double rx = 0.0, ry = 0.0, rz = 0.0;
                     foreach ( double angle in new[] { 45.0, 135.0, 225.0, 315.0 } ) {
-                        // Rotates the top point of the circle about the global Z origin, not about
-                        // the arc centre, so the points lie on the circle only when the centre is
-                        // at the origin.
-                        Obdanix.Helper.Geometry.RotateZ ( x, y + arc.Radius, 0.0, angle, out rx, out ry, out rz );
-                        DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, rx, ry, 4.0f * ScreenScale, aColor, CoordinateLabel ( rx, ry, true ) );
+                        // Rotates the top point of the circle about the arc centre, so the points
+                        // lie on the circle wherever its centre is.
+                        Obdanix.Helper.Geometry.RotateZ ( 0.0, arc.Radius, 0.0, angle, out rx, out ry, out rz );
+                        DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x + rx, y + ry, 4.0f * ScreenScale, aColor, CoordinateLabel ( x + rx, y + ry, true ) );
                     }
                 }
                 else if ( e1 is devDept.Eyeshot.Entities.Line e1Converted ) {
