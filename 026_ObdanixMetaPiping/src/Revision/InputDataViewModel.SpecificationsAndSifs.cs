@@ -58,6 +58,7 @@ namespace Obdanix.MetaPiping.Revision
                 SpecificationLibraryModel specificationLibraryModel = m_SpecController.LoadSpecificationLibraryByName(specification);
                 if (specificationLibraryModel == null)
                 {
+                    ++legend;
                     continue;
                 }
                 // Only specifications in use get a grid row, but every loaded one still gets a
