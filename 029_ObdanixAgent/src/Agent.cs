@@ -22,6 +22,7 @@ namespace Obdanix.Agent
 		    private string                      _finishedText;
 		    private string                      _unavailableText;
 		    private bool                        _isAvailable;
+		    private int                         _requestCount;
             
 		    /// <summary>
 		    /// Must run before the page is used, because the stopped, finished and unavailable
@@ -118,12 +119,16 @@ namespace Obdanix.Agent
                 AppendOutput(SystemSpecificationDef.HiddenString(88));
 			    
                 _isRunning = true;
+                int request = ++_requestCount;
 
 				try
 				{    
 					// Each streamed chunk goes through HandleResult. Once Stop or Clear sets the
-					// run flag to false, later chunks are still received but never shown.
-					await _api.Chat.StreamChatAsync(chatRequest, HandleResult);
+					// run flag to false, later chunks are still received but never shown, and
+					// once a newer request has started, this one's chunks and end are dropped.
+					await _api.Chat.StreamChatAsync(chatRequest, result => { if (request == _requestCount) HandleResult(result); });
+					if (request != _requestCount)
+					    return;
 					
 					// This notice is appended while the run flag is still true, so it appears
 					// before the flag is cleared below.
@@ -136,8 +141,9 @@ namespace Obdanix.Agent
 				catch (HttpRequestException e)
 				{
 				    // Only HttpRequestException is caught here. The message is appended only if
-				    // the run flag is still set.
-				    AppendOutput(SystemSpecificationDef.HiddenString(92) + e.Message + SystemSpecificationDef.HiddenString(96));
+				    // the run flag is still set and no newer request has started.
+				    if (request == _requestCount)
+				        AppendOutput(SystemSpecificationDef.HiddenString(92) + e.Message + SystemSpecificationDef.HiddenString(96));
 				}
            }
             
