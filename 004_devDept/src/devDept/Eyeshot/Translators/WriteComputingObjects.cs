@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -72,12 +73,12 @@ namespace devDept.Eyeshot.Translators
                         for (int j = 0; j < mesh.Vertices.Length-1; j++)
                         {
                             Point3D pt = mesh.Vertices[j];
-                            // "R" round-trip format keeps full double precision, but it uses the
-                            // current culture's decimal separator.
-                            writer.WriteLine(pt.X.ToString("R") + " " + pt.Y.ToString("R") + " " + pt.Z.ToString("R"));
+                            // "R" round-trip format keeps full double precision, with the invariant
+                            // culture's decimal point.
+                            writer.WriteLine(pt.X.ToString("R", CultureInfo.InvariantCulture) + " " + pt.Y.ToString("R", CultureInfo.InvariantCulture) + " " + pt.Z.ToString("R", CultureInfo.InvariantCulture));
                         }
                         Point3D p = mesh.Vertices.Last();                            
-                        writer.WriteLine(p.X.ToString("R") + " " + p.Y.ToString("R") + " " + p.Z.ToString("R") + "###");
+                        writer.WriteLine(p.X.ToString("R", CultureInfo.InvariantCulture) + " " + p.Y.ToString("R", CultureInfo.InvariantCulture) + " " + p.Z.ToString("R", CultureInfo.InvariantCulture) + "###");
                         writer.WriteLine(string.Empty);
 
                         writer.WriteLine("###--elements--###");
@@ -102,10 +103,10 @@ namespace devDept.Eyeshot.Translators
                         for (int j = 0; j < mesh.Vertices.Length - 1; j++)
                         {
                             Point3D pt = mesh.Vertices[j];
-                            writer.WriteLine(pt.X.ToString("R") + " " + pt.Y.ToString("R") + " " + pt.Z.ToString("R"));
+                            writer.WriteLine(pt.X.ToString("R", CultureInfo.InvariantCulture) + " " + pt.Y.ToString("R", CultureInfo.InvariantCulture) + " " + pt.Z.ToString("R", CultureInfo.InvariantCulture));
                         }
                         Point3D lastPoint = mesh.Vertices.Last();
-                        writer.WriteLine(lastPoint.X.ToString("R") + " " + lastPoint.Y.ToString("R") + " " + lastPoint.Z.ToString("R") + "###");
+                        writer.WriteLine(lastPoint.X.ToString("R", CultureInfo.InvariantCulture) + " " + lastPoint.Y.ToString("R", CultureInfo.InvariantCulture) + " " + lastPoint.Z.ToString("R", CultureInfo.InvariantCulture) + "###");
                         
                         writer.WriteLine(string.Empty);
 
