@@ -185,7 +185,7 @@ namespace Obdanix.MetaPiping.Pcf
 
             // If the material marker was found, the components end just before it. If the scan
             // reached the last line, that line belongs to the components, and the material range
-            // collapses to that single line.
+            // is empty.
             if (lineIndex != lines.Count - 1)
             {
                 componentEnd = lineIndex - 1;
@@ -195,7 +195,7 @@ namespace Obdanix.MetaPiping.Pcf
                 componentEnd = lineIndex;
             }
 
-            materialBegin = lineIndex;
+            materialBegin = componentEnd + 1;
             materialEnd = lines.Count - 1;
         }
 
