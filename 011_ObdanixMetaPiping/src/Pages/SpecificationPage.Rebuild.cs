@@ -66,7 +66,8 @@ namespace Obdanix.MetaPiping.Pages
             // Column layouts
             SpecificationTreeView.Columns1[0].Width = 150.0;
             // Columns are added only while the set still holds just its first column, so the added
-            // widths are fixed on the first call. Later calls only reset the first column's width.
+            // widths are fixed on the first call. Later calls only reset the first column's width,
+            // and in sets 3 and 6 the widths that depend on the kind of specification.
             if (SpecificationTreeView.Columns1.Count == 1)
             {
                 SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 500.0));
@@ -112,6 +113,10 @@ namespace Obdanix.MetaPiping.Pages
                 foreach (double width in new[] { 70.0, 70.0, 70.0, 200.0, 20.0 })
                     SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
+            SpecificationTreeView.Columns3[11].Width = _specificationLibraryModel.IsClass1() ? 110.0 : 0.0;
+            SpecificationTreeView.Columns3[12].Width = _specificationLibraryModel.IsClass1() ? 70.0 : 0.0;
+            for (int n = 13; n < 16; n++)
+                SpecificationTreeView.Columns3[n].Width = _specificationLibraryModel.IsComposite() ? 70.0 : 0.0;
 
             // The bends, reducers, tees and flanges group rows use this set, and they only need
             // the first column.
@@ -143,6 +148,7 @@ namespace Obdanix.MetaPiping.Pages
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
                 }
             }
+            SpecificationTreeView.Columns6[4].Width = SpecificationTreeView.Columns6[5].Width = _specificationLibraryModel.IsClass1() ? 110.0 : 0.0;
 
             SpecificationTreeView.Columns7[0].Width = 170.0;
             if (SpecificationTreeView.Columns7.Count == 1)
