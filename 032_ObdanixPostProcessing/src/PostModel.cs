@@ -599,7 +599,7 @@ namespace Obdanix.PostProcessing
                             }
                             else if (ff.Name == "EYLD" || ff.Name == "EOUT")
                             {
-                                m.SetProperty(ff.Name, u.ConvertToMKS(UNIT.Force, ff.Value), temp, 0.0);
+                                m.SetProperty(ff.Name, u.ConvertToMKS(UNIT.Pressure, ff.Value), temp, 0.0);
                             }
                         }
 
