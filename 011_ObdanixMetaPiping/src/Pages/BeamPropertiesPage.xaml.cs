@@ -763,14 +763,13 @@ namespace Obdanix.MetaPiping.Pages
                         m_BeamSectionModel.beamSection.B = result;
                         break;
                     case 3:
-                        // For T sections on flange, T sections on web and user-defined sections,
-                        // the third geometry column is stored as Tf. For every other type it is
-                        // stored as Tw.
+                        // For every type the third geometry column shows Tw, so its edit is
+                        // stored as Tw, T sections and user-defined sections included.
                         if (m_BeamSectionModel.beamSection.Type == BeamSectionType.T_SectionOnFlange ||
                             m_BeamSectionModel.beamSection.Type == BeamSectionType.T_SectionOnWeb ||
                             m_BeamSectionModel.beamSection.Type == BeamSectionType.UserDefinedSection)
                         {
-                            m_BeamSectionModel.beamSection.Tf = result;
+                            m_BeamSectionModel.beamSection.Tw = result;
                         }
                         else
                         {
