@@ -624,9 +624,10 @@ namespace Obdanix.MetaPiping.Load
             {
                 RLevel activeLevel = m_Spectrum.RLevels[m_CurrentLevel];
 
-                activeLevel.DX = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDx);
-                activeLevel.DY = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDy);
-                activeLevel.DZ = new Units(aLibraryUnits).ConvertToMKS(UNIT.Length, aDz);
+                Units libraryUnits = new Units(aLibraryUnits);
+                activeLevel.DX = libraryUnits.ConvertToMKS(UNIT.Length, aDx);
+                activeLevel.DY = libraryUnits.ConvertToMKS(UNIT.Length, aDy);
+                activeLevel.DZ = libraryUnits.ConvertToMKS(UNIT.Length, aDz);
 
                 foreach (SpectrumCurve curve in aSpectrumDamping.Curves)
                 {
