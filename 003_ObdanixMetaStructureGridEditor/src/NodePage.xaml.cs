@@ -822,7 +822,7 @@ namespace Obdanix.MetaStructure.GridEditor
                             if (!currentTextBoxChanged)
                             {
                                 gridViewModel.commandController.AddCommand(currentCommand);
-                                textBox.Text = value.ToString();
+                                textBox.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, value).ToString("F3");
                                 focusTimer.Stop();
                                 focusTimer.Start();
                             }
@@ -837,7 +837,7 @@ namespace Obdanix.MetaStructure.GridEditor
                             if (!currentTextBoxChanged)
                             {
                                 gridViewModel.commandController.AddCommand(currentCommand);
-                                textBox.Text = value.ToString();
+                                textBox.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, value).ToString("F3");
                                 focusTimer.Stop();
                                 focusTimer.Start();
                             }
@@ -852,7 +852,7 @@ namespace Obdanix.MetaStructure.GridEditor
                             if (!currentTextBoxChanged)
                             {
                                 gridViewModel.commandController.AddCommand(currentCommand);
-                                textBox.Text = value.ToString();
+                                textBox.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, value).ToString("F3");
                                 focusTimer.Stop();
                                 focusTimer.Start();
                             }
@@ -897,7 +897,7 @@ namespace Obdanix.MetaStructure.GridEditor
                         }
                         // A zero mass clears the box, matching the grid's empty cell for nodes
                         // without a lumped mass.
-                        textBox.Text = value == 0 ? "" : value.ToString();
+                        textBox.Text = value == 0 ? "" : gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, value);
                         break;
                 }
             }
