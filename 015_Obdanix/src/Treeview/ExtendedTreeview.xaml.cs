@@ -377,7 +377,8 @@ namespace Obdanix.Treeview
 
         /// <summary>
         /// The container of the last item may not exist yet under virtualization; UpdateLayout
-        /// forces it to be generated before the second lookup.
+        /// may generate it before the second lookup, and when it does not the tree's scroll
+        /// viewer is scrolled to its end instead.
         /// </summary>
         public void ScrollToEnd()
         {
@@ -386,7 +387,10 @@ namespace Obdanix.Treeview
             if (container == null)
                 this.UpdateLayout();
             container = this.ItemContainerGenerator.ContainerFromIndex(Items.Count - 1);
-            ((TreeViewItem)container).BringIntoView();
+            if (container is TreeViewItem item)
+                item.BringIntoView();
+            else
+                GetScrollViewer(this)?.ScrollToEnd();
         }
 
         /// <summary>
