@@ -704,7 +704,7 @@ namespace Obdanix.MetaPiping.Project
             try
             {
                 StudyModel currentStudyNode = m_ProjectModel.GetCurrentStudy();
-                String currentStudyDirectory = Path.Combine(m_ProjectModel.ProjectDirectory, m_ProjectModel.CurrentStudy);
+                String currentStudyDirectory = GetCurrentStudyDirectory();
                 String currentName = m_ProjectModel.CurrentStudy;
 
                 StudyModel studyNode = new StudyModel(currentStudyNode.Type);
