@@ -20,9 +20,8 @@ namespace Obdanix.MetaPiping.Core
         private static string RemoveComment(string line)
         {
             // Everything from the first '*' to the end of the line is comment text, and trailing
-            // blanks are trimmed. A continuation line whose first four characters are "*   "
-            // therefore comes back empty, so callers that test the result for "*   " never see a
-            // match.
+            // blanks are trimmed. Leading blanks stay, so a continuation line still starts with
+            // four blanks.
             var index = line.IndexOf('*');
             if (index > -1)
             {
@@ -124,10 +123,9 @@ namespace Obdanix.MetaPiping.Core
                     var cardName = text.Substring(0, 4).ToUpper();
                     if (idenFound)
                     {
-                        // The comment was already stripped from text, so it can never start with
-                        // "*   ". As a result any line after IDEN ends the loop, and settings are
-                        // read from the IDEN line only.
-                        if (cardName != "*   ")
+                        // Only continuation lines, which start with four blanks, belong to the
+                        // IDEN card, and any other line ends the loop.
+                        if (cardName != "    ")
                         {
                             break;
                         }
@@ -213,7 +211,7 @@ namespace Obdanix.MetaPiping.Core
                         infoText = text.Substring(5);
                     }
                 }
-                else if (cardName == "*   ")
+                else if (cardName == "    ")
                 {
                     if (section == 0)
                     {
@@ -288,7 +286,7 @@ namespace Obdanix.MetaPiping.Core
                     lineFound = true;
                     end = i;
                 }
-                if (text.Substring(0, 4) != "*   ")
+                if (text.Substring(0, 4) != "    ")
                 {
                     start = i;
                     break;
@@ -303,7 +301,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     continue;
                 }
-                else if (text.Length < 4 || text.Substring(0, 4) != "*   ")
+                else if (text.Length < 4 || text.Substring(0, 4) != "    ")
                 {
                     break;
                 }

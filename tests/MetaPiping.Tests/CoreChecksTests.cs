@@ -92,6 +92,10 @@ namespace MetaPiping.Tests
                 cards[0].Fields.Select(f => f.Name + "=" + f.Value));
             Assert.Equal(2, cards[0].Fields.Single(f => f.Name == "XD").Line);
             Assert.Equal("20", cards[1].Fields.Single(f => f.Name == "PT").Value);
+
+            FreReader.ReadCurrentCard(2, lines, out FreCard current, out units, out delimitor, out zVertical, out int start, out int end);
+            Assert.Equal((1, 2), (start, end));
+            Assert.Equal("1.5", current.Fields.Single(f => f.Name == "XD").Value);
         }
 
         [Fact]
@@ -121,7 +125,8 @@ namespace MetaPiping.Tests
         {
             var lines = new List<string>
             {
-                "IDEN CODE=F SYS_UNITS=1 Z-AXIS=false DELIM=/ Z_AXIS=Y PLANT='North Unit' ENGINEER='J Smith'",
+                "IDEN CODE=F SYS_UNITS=1 Z-AXIS=false PLANT='North Unit'",
+                "     DELIM=/ Z_AXIS=Y ENGINEER='J Smith'",
                 "INFO EDITION=4",
             };
 
