@@ -265,6 +265,12 @@ namespace Obdanix.MetaPiping.Core
             card = null;
             start = 0;
             end = line;
+            // Above the first line there is no card; an end of -1 would make ReadCards read the
+            // whole file.
+            if (line < 0)
+            {
+                return;
+            }
             var lineFound = false;
             // This walks back from the given line, past empty lines and continuation lines, to the
             // line that starts the card. If it meets a line of one to three characters it returns

@@ -96,6 +96,8 @@ namespace MetaPiping.Tests
             FreReader.ReadCurrentCard(2, lines, out FreCard current, out units, out delimitor, out zVertical, out int start, out int end);
             Assert.Equal((1, 2), (start, end));
             Assert.Equal("1.5", current.Fields.Single(f => f.Name == "XD").Value);
+            FreReader.ReadCurrentCard(-1, lines.Take(3).ToList(), out current, out units, out delimitor, out zVertical, out start, out end);
+            Assert.Null(current);
         }
 
         [Fact]
